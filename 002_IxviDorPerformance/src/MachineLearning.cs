@@ -23,8 +23,8 @@ namespace IxviDor.Performance
         /// </summary>
         public static Dictionary<string, int> TestAlgorithm(IClassifier alg, IList<TrainingSample> testData)
         {
-            // The result maps each class name to a count from the test run.
-            return NativeMath.TestAlgorithm(alg, testData);
+            // The result maps each sample name to the class id the classifier gave it.
+            return IxviDor.Molecules.MachineLearning.MachineLearningElements.TestAlgorithm(alg, testData);
         }
     }
 }

@@ -35,22 +35,21 @@ namespace IxviDor.Performance
         /// </summary>
         public static float[,] CalculateLocalStats(byte[,] data, float[,] points, int radius, IStatsProcessor procObj)
         {
-            // One output row is filled per point, and only column 0 is written; any other columns
-            // stay zero.
-            int j = 0;
-
+            // points is a mask of the data's shape: a cell above 0 marks a point, and the result
+            // holds the point's value in the same cell, 0 elsewhere.
             float[,] result = new float[points.GetLength(0), points.GetLength(1)];
-            for (int p = 0; p < points.GetLength(0); p++)
-            {
-                // convert from float to int
-                var pt = new Point((int)points[p, 0], (int)points[p, 1]);
+            for (int i = 0; i < points.GetLength(0); i++)
+                for (int j = 0; j < points.GetLength(1); j++)
+                {
+                    if (points[i, j] <= 0)
+                        continue;
 
-                // calculate a histogram
-                var dict = MatrixMath.GetNeighborhoodStats(data, pt, radius);
+                    // calculate a histogram
+                    var dict = MatrixMath.GetNeighborhoodStats(data, new Point(j, i), radius);
 
-                // process the histogram to calculate stats
-                result[j++, 0] = procObj.ProcessSingleValue(dict);
-            }
+                    // process the histogram to calculate stats
+                    result[i, j] = procObj.ProcessSingleValue(dict);
+                }
 
             return result;
         }

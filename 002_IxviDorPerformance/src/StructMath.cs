@@ -34,7 +34,7 @@ namespace IxviDor.Performance
 
                     // Each node's Weights must have at least vector.Length - 1 entries.
                     for (int z = 0; z < vector.Length - 1; z++)
-                        sum += (float)(Math.Pow(vector[z] - nodes[i][j].Weights[z], 2));
+                        sum += (float)(Math.Pow(vector[z] - nodes[i][j].W[z], 2));
 
                     distanceArray.SetValue((float)Math.Sqrt(sum), i, j);
                 }

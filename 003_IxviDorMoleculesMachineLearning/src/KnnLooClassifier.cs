@@ -90,6 +90,14 @@ namespace IxviDor.Molecules.MachineLearning
 			kValue = CalculateK(tData);
 		}
 
+		/// <summary>
+		/// Trains with the current distance measure, choosing k by leave-one-out.
+		/// </summary>
+		public override void Train(List<TrainingSample> data)
+		{
+			Train(data, KnnClassifier.DistanceMeasure);
+		}
+
 		public override void Save(string filename)
 		{
 			IFormatter formatter = new BinaryFormatter();

@@ -161,7 +161,7 @@ namespace IxviDor.Molecules.MachineLearning
 		
 		public Point GetClosestNodeCoords(float[] v)
 		{
-			float[,] dists = IxviDor.Atomics.StructMath.CalculateDistances(nodes, v);
+			float[,] dists = (float[,])IxviDor.Performance.StructMath.CalculateDistances(nodes, v);
 			var res = IxviDor.Performance.MatrixMath.IndexOfMin(dists);
 			return res;
 		}

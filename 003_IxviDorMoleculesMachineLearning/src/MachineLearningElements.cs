@@ -14,7 +14,7 @@ namespace IxviDor.Molecules.MachineLearning
 /// </summary>
 public class MachineLearningElements
 {
-    public static int GetMaxClassId(Dictionary<int, int> votes, int failClassId)
+    public static int GetMaxClassId(Dictionary<int, int> votes, int failClassId = -1)
     {
         if (votes.Count == 0)
         {
@@ -42,7 +42,7 @@ public class MachineLearningElements
     /// Same rule as the vote overload: a unique maximum wins, and a tie or an empty map returns
     /// failClassId.
     /// </summary>
-    public static int GetMaxClassId(Dictionary<int, float> probs, int failClassId)
+    public static int GetMaxClassId(Dictionary<int, float> probs, int failClassId = -1)
     {
         if (probs.Count == 0)
         {

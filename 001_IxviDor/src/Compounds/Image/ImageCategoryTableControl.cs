@@ -115,6 +115,7 @@ namespace IxviDor.Compounds.Image
             this.SaveBtn.TabIndex = 5;
             this.SaveBtn.Text = "Save...";
             this.SaveBtn.UseVisualStyleBackColor = true;
+            this.SaveBtn.Click += new System.EventHandler(this.SaveBtn_Click);
             // 
             // openFileDialog1
             // 
@@ -283,6 +284,32 @@ namespace IxviDor.Compounds.Image
         {
             dataGrid.Rows.Clear();
             this.descrs.Clear();
+        }
+
+        private void SaveBtn_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new SaveFileDialog())
+            {
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    SaveCategoryInfo(dialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Writes a line per listed file, the file name and its category separated by a tab, in
+        /// the form that Load Cats Info reads back. A file with no category gets its name alone.
+        /// </summary>
+        public void SaveCategoryInfo(string filename)
+        {
+            using (var writer = new System.IO.StreamWriter(filename))
+            {
+                foreach (DataGridViewRow row in dataGrid.Rows)
+                {
+                    if (row.IsNewRow) continue;
+                    writer.WriteLine(row.Cells[1].Value == null ? row.Cells[0].Value :
+                        row.Cells[0].Value + "\t" + row.Cells[1].Value);
+                }
+            }
         }
 
         /// <summary>

@@ -716,7 +716,7 @@ namespace IxviDor.Molecules.Image
         public static Bitmap CreateBmpFromGrayscaleTableNorm(float[,] table)
         {
             float[,] tableOut = (float[,])table.Clone();
-            MatrixMath.NormalizeSelf(ref tableOut);
+            IxviDor.Performance.MatrixMath.NormalizeSelf(tableOut);
             // Scales the normalised values up to byte range before they are converted to pixels.
             tableOut = MatrixMath.Mul(tableOut, 255.0f);
 

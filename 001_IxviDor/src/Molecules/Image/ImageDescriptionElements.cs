@@ -8,8 +8,8 @@ using System.IO;
 using IxviDor.Atomics;
 using IxviDor.Performance;
 using IxviDor.Molecules.Image.Deprecated;
-using ImageFilter;
-using ImageAnalysis;
+using static IxviDor.Molecules.Image.ImageFilter;
+using static IxviDor.Molecules.Image.ImageAnalysis;
 
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -260,10 +260,10 @@ namespace IxviDor.Molecules.Image
                 int width = img.Width;
 
                 byte[,] grayTable = ImageConversion.ConvertTo2DTable(img, 0);
-                float[,] variance = IxviDor.Atomics.MatrixMath.GetLocalVariance(grayTable, points, radius);
-                float[,] mean = IxviDor.Atomics.MatrixMath.GetLocalMean(grayTable, points, radius);
+                float[,] variance = IxviDor.Performance.MatrixMath.CalculateLocalStats(grayTable, points, radius, new VarianceCalculator());
+                float[,] mean = IxviDor.Performance.MatrixMath.CalculateLocalStats(grayTable, points, radius, new MeanCalculator());
 
-                float[,] entropy = IxviDor.Atomics.MatrixMath.GetLocalEntropy(grayTable, points, radius);
+                float[,] entropy = IxviDor.Performance.MatrixMath.CalculateLocalStats(grayTable, points, radius, new EntropyCalculator());
 
                 List<BasicDescriptionEntry> res = new List<BasicDescriptionEntry>();
                 for (int i = 0; i < height; i++)
@@ -297,10 +297,10 @@ namespace IxviDor.Molecules.Image
                 int width = img.Width;
 
                 byte[,] grayTable = ImageConversion.ConvertTo2DTable(img, 0);
-                float[,] variance = IxviDor.Atomics.MatrixMath.GetLocalVariance(grayTable, radius);
-                float[,] mean = IxviDor.Atomics.MatrixMath.GetLocalMean(grayTable, radius);
+                float[,] variance = IxviDor.Performance.MatrixMath.CalculateLocalStats(grayTable, radius, new VarianceCalculator());
+                float[,] mean = IxviDor.Performance.MatrixMath.CalculateLocalStats(grayTable, radius, new MeanCalculator());
 
-                float[,] entropy = IxviDor.Atomics.MatrixMath.GetLocalEntropy(grayTable, radius);
+                float[,] entropy = IxviDor.Performance.MatrixMath.CalculateLocalStats(grayTable, radius, new EntropyCalculator());
 
                 List<BasicDescriptionEntry> res = new List<BasicDescriptionEntry>();
                 for (int i = 0; i < height; i++)
@@ -337,12 +337,12 @@ namespace IxviDor.Molecules.Image
                 byte[,] G = ImageConversion.ConvertTo2DTable(img, 1);
                 byte[,] B = ImageConversion.ConvertTo2DTable(img, 2);
                 byte[,] Gray = ImageConversion.ConvertToGrayscaleTable(img);
-                float[,] meanR = IxviDor.Atomics.MatrixMath.GetLocalMean(R, points, radius);
-                float[,] meanG = IxviDor.Atomics.MatrixMath.GetLocalMean(G, points, radius);
-                float[,] meanB = IxviDor.Atomics.MatrixMath.GetLocalMean(B, points, radius);
-                float[,] variance = IxviDor.Atomics.MatrixMath.GetLocalVariance(Gray, points, radius);
+                float[,] meanR = IxviDor.Performance.MatrixMath.CalculateLocalStats(R, points, radius, new MeanCalculator());
+                float[,] meanG = IxviDor.Performance.MatrixMath.CalculateLocalStats(G, points, radius, new MeanCalculator());
+                float[,] meanB = IxviDor.Performance.MatrixMath.CalculateLocalStats(B, points, radius, new MeanCalculator());
+                float[,] variance = IxviDor.Performance.MatrixMath.CalculateLocalStats(Gray, points, radius, new VarianceCalculator());
 
-                float[,] entropy = IxviDor.Atomics.MatrixMath.GetLocalEntropy(Gray, points, radius);
+                float[,] entropy = IxviDor.Performance.MatrixMath.CalculateLocalStats(Gray, points, radius, new EntropyCalculator());
 
                 List<BasicDescriptionEntry> res = new List<BasicDescriptionEntry>();
                 for (int i = 0; i < height; i++)
@@ -379,12 +379,12 @@ namespace IxviDor.Molecules.Image
                 byte[,] G = ImageConversion.ConvertTo2DTable(img, 1);
                 byte[,] B = ImageConversion.ConvertTo2DTable(img, 2);
                 byte[,] Gray = ImageConversion.ConvertToGrayscaleTable(img);
-                float[,] meanR = IxviDor.Atomics.MatrixMath.GetLocalMean(R, radius);
-                float[,] meanG = IxviDor.Atomics.MatrixMath.GetLocalMean(G, radius);
-                float[,] meanB = IxviDor.Atomics.MatrixMath.GetLocalMean(B, radius);
-                float[,] variance = IxviDor.Atomics.MatrixMath.GetLocalVariance(Gray, radius);
+                float[,] meanR = IxviDor.Performance.MatrixMath.CalculateLocalStats(R, radius, new MeanCalculator());
+                float[,] meanG = IxviDor.Performance.MatrixMath.CalculateLocalStats(G, radius, new MeanCalculator());
+                float[,] meanB = IxviDor.Performance.MatrixMath.CalculateLocalStats(B, radius, new MeanCalculator());
+                float[,] variance = IxviDor.Performance.MatrixMath.CalculateLocalStats(Gray, radius, new VarianceCalculator());
 
-                float[,] entropy = IxviDor.Atomics.MatrixMath.GetLocalEntropy(Gray, radius);
+                float[,] entropy = IxviDor.Performance.MatrixMath.CalculateLocalStats(Gray, radius, new EntropyCalculator());
 
                 List<BasicDescriptionEntry> res = new List<BasicDescriptionEntry>();
                 for (int i = 0; i < height; i++)
