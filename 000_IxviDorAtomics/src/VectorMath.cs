@@ -119,8 +119,14 @@ namespace IxviDor.Atomics
                 sum[i] += v[i];
         }
 
+        /// <summary>
+        /// Divides every element by count. A count of 0 leaves the vector as it is, so the mean of
+        /// no vectors stays the zero vector rather than NaN.
+        /// </summary>
         public static void Divide(ref float[] v, int count)
         {
+            if (count == 0)
+                return;
             for (int i = 0; i < v.Length; i++)
                 v[i] /= count;
         }

@@ -32,8 +32,8 @@ namespace IxviDor.Performance
 
                     float sum = 0;
 
-                    // Each node's Weights must have at least vector.Length - 1 entries.
-                    for (int z = 0; z < vector.Length - 1; z++)
+                    // Each node's weights must have at least vector.Length entries.
+                    for (int z = 0; z < vector.Length; z++)
                         sum += (float)(Math.Pow(vector[z] - nodes[i][j].W[z], 2));
 
                     distanceArray.SetValue((float)Math.Sqrt(sum), i, j);

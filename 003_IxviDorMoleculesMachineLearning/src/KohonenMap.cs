@@ -9,6 +9,7 @@ using IxviDor.Atomics;
 
 namespace IxviDor.Molecules.MachineLearning
 {
+	[Serializable]
 	public class KohonenMap
 	{
 		#region Properties

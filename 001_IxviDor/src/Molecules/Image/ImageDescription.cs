@@ -135,7 +135,7 @@ namespace IxviDor.Molecules.Image
                 DescriptionEntry localBrightnessVar = ImageDescriptionElements.CalculateLocalBrightnessVariance(grBmp, selectedPixels, props.Radius);
                 entries.Add(localBrightnessVar);
             }
-            if (props.UseLocalBrightnessVariance)
+            if (props.UseLocalBrightnessEntropy)
             {
                 DescriptionEntry localBrightnessEntr = ImageDescriptionElements.CalculateLocalBrightnessEntropy(grBmp, selectedPixels, props.Radius);
                 entries.Add(localBrightnessEntr);
@@ -172,7 +172,7 @@ namespace IxviDor.Molecules.Image
                 DescriptionEntry localBrightnessVar = ImageDescriptionElements.CalculateLocalBrightnessVariance(grBmp, props.Radius);
                 entries.Add(localBrightnessVar);
             }
-            if (props.UseLocalBrightnessVariance)
+            if (props.UseLocalBrightnessEntropy)
             {
                 DescriptionEntry localBrightnessEntr = ImageDescriptionElements.CalculateLocalBrightnessEntropy(grBmp, props.Radius);
                 entries.Add(localBrightnessEntr);

@@ -88,9 +88,9 @@ namespace IxviDor.Molecules.Image
 
         public static List<DescriptionEntry> CalculateLocalColorMeans(Bitmap img, float[,] points, int radius)
         {
-            byte[,] R = ImageConversion.ConvertTo2DTable(img, 0);
+            byte[,] R = ImageConversion.ConvertTo2DTable(img, 2);
             byte[,] G = ImageConversion.ConvertTo2DTable(img, 1);
-            byte[,] B = ImageConversion.ConvertTo2DTable(img, 2);
+            byte[,] B = ImageConversion.ConvertTo2DTable(img, 0);
             DescriptionEntry entryMeanR = new DescriptionEntry();
             DescriptionEntry entryMeanG = new DescriptionEntry();
             DescriptionEntry entryMeanB = new DescriptionEntry();
@@ -108,9 +108,9 @@ namespace IxviDor.Molecules.Image
 
         public static List<DescriptionEntry> CalculateLocalColorMeans(Bitmap img, int radius)
         {
-            byte[,] R = ImageConversion.ConvertTo2DTable(img, 0);
+            byte[,] R = ImageConversion.ConvertTo2DTable(img, 2);
             byte[,] G = ImageConversion.ConvertTo2DTable(img, 1);
-            byte[,] B = ImageConversion.ConvertTo2DTable(img, 2);
+            byte[,] B = ImageConversion.ConvertTo2DTable(img, 0);
 
             DescriptionEntry entryMeanR = new DescriptionEntry();
             DescriptionEntry entryMeanG = new DescriptionEntry();
@@ -333,9 +333,9 @@ namespace IxviDor.Molecules.Image
                 int height = img.Height;
                 int width = img.Width;
 
-                byte[,] R = ImageConversion.ConvertTo2DTable(img, 0);
+                byte[,] R = ImageConversion.ConvertTo2DTable(img, 2);
                 byte[,] G = ImageConversion.ConvertTo2DTable(img, 1);
-                byte[,] B = ImageConversion.ConvertTo2DTable(img, 2);
+                byte[,] B = ImageConversion.ConvertTo2DTable(img, 0);
                 byte[,] Gray = ImageConversion.ConvertToGrayscaleTable(img);
                 float[,] meanR = IxviDor.Performance.MatrixMath.CalculateLocalStats(R, points, radius, new MeanCalculator());
                 float[,] meanG = IxviDor.Performance.MatrixMath.CalculateLocalStats(G, points, radius, new MeanCalculator());
@@ -375,9 +375,9 @@ namespace IxviDor.Molecules.Image
                 int height = img.Height;
                 int width = img.Width;
 
-                byte[,] R = ImageConversion.ConvertTo2DTable(img, 0);
+                byte[,] R = ImageConversion.ConvertTo2DTable(img, 2);
                 byte[,] G = ImageConversion.ConvertTo2DTable(img, 1);
-                byte[,] B = ImageConversion.ConvertTo2DTable(img, 2);
+                byte[,] B = ImageConversion.ConvertTo2DTable(img, 0);
                 byte[,] Gray = ImageConversion.ConvertToGrayscaleTable(img);
                 float[,] meanR = IxviDor.Performance.MatrixMath.CalculateLocalStats(R, radius, new MeanCalculator());
                 float[,] meanG = IxviDor.Performance.MatrixMath.CalculateLocalStats(G, radius, new MeanCalculator());
