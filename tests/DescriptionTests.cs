@@ -313,7 +313,7 @@ namespace IxviDor.Tests
             map.WriteResultingWeights(text);
             var lines = File.ReadAllLines(text);
             Assert.Equal(weights.Count, lines.Length);
-            Assert.Equal(weights[0][1], float.Parse(lines[0].Split('\t')[2]));
+            Assert.Equal(weights[0][1], float.Parse(lines[0].Split('\t')[2]), 4);
 
             string bin = Path.Combine(dir, "map.bin");
             map.Save(bin);

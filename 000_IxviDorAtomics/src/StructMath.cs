@@ -81,7 +81,7 @@ namespace IxviDor.Atomics
         }
 
         /// <summary>
-        /// True when point lies within eps of the segment from p1 to p2.
+        /// True when point lies closer than eps to the segment from p1 to p2.
         /// </summary>
         public static bool CheckLinePoint(PointF p1, PointF p2, PointF point, float eps)
         {
@@ -90,25 +90,25 @@ namespace IxviDor.Atomics
             float lenSqr = dx * dx + dy * dy;
             float t = lenSqr == 0 ? 0 : ((point.X - p1.X) * dx + (point.Y - p1.Y) * dy) / lenSqr;
             t = Math.Max(0, Math.Min(1, t));
-            return Distance(new PointF(p1.X + t * dx, p1.Y + t * dy), point) <= eps;
+            return Distance(new PointF(p1.X + t * dx, p1.Y + t * dy), point) < eps;
         }
 
         /// <summary>
-        /// True when point lies within eps of the ellipse inscribed in rect, whose major axis is
+        /// True when point lies closer than eps to the ellipse inscribed in rect, whose major axis is
         /// horizontal.
         /// </summary>
         public static bool CheckEllipseBorderHorizontal(RectangleF rect, PointF point, float eps)
         {
-            return GetEllipseBorderDistance(rect, point) <= eps;
+            return GetEllipseBorderDistance(rect, point) < eps;
         }
 
         /// <summary>
-        /// True when point lies within eps of the ellipse inscribed in rect, whose major axis is
+        /// True when point lies closer than eps to the ellipse inscribed in rect, whose major axis is
         /// vertical.
         /// </summary>
         public static bool CheckEllipseBorderVertical(RectangleF rect, PointF point, float eps)
         {
-            return GetEllipseBorderDistance(rect, point) <= eps;
+            return GetEllipseBorderDistance(rect, point) < eps;
         }
 
         /// <summary>
