@@ -136,7 +136,7 @@ namespace IxviDor.Molecules.MachineLearning
         public static List<Individual> CrossBlx(List<Individual> selPopul, int populSize, float xRate, Random rand)
         {
             List<Individual> newPopul = new List<Individual>();
-            int maxWhile = populSize / 2;
+            int maxWhile = (populSize + 1) / 2;
             int indSize = selPopul[0].Genes.Count;
 
             for (int counter = 0; counter < maxWhile; counter++)
