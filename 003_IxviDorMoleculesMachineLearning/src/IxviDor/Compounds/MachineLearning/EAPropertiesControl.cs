@@ -31,22 +31,22 @@ namespace IxviDor.Compounds.MachineLearning
     }
 
     /// <summary>
-    /// A label and a numeric input on row index, 30 pixels apart.
+    /// A label and a numeric input on row index, 28 pixels apart.
     /// </summary>
     private NumericUpDown AddRow(string text, int index, decimal min, decimal max, int decimals, decimal value)
     {
       Label label = new Label();
       label.Text = text;
-      label.Location = new System.Drawing.Point(0, 3 + index * 30);
-      label.Size = new System.Drawing.Size(100, 20);
+      label.Location = new System.Drawing.Point(0, 3 + index * 28);
+      label.Size = new System.Drawing.Size(90, 20);
       NumericUpDown numeric = new NumericUpDown();
       numeric.Minimum = min;
       numeric.Maximum = max;
       numeric.DecimalPlaces = decimals;
       numeric.Increment = decimals == 0 ? 1 : 0.1m;
       numeric.Value = value;
-      numeric.Location = new System.Drawing.Point(105, index * 30);
-      numeric.Size = new System.Drawing.Size(80, 20);
+      numeric.Location = new System.Drawing.Point(95, index * 28);
+      numeric.Size = new System.Drawing.Size(62, 20);
       numeric.TabIndex = index;
       this.Controls.Add(label);
       this.Controls.Add(numeric);
