@@ -101,15 +101,15 @@ namespace IxviDor.Tests
         [Fact]
         public void GaussianMeansKeepFlatInteriorsAndSmoothEdges()
         {
-            var flat = Table(12, 12, 100);
+            var flat = Filled<byte>(12, 12, 100);
             var ring = ImageFilter.CalculateGaussianMeans(flat, 2);
             Assert.Equal(100f, ring[6, 6], 1);
             Assert.True(ring[0, 0] < 100f);
             Assert.Equal(ring, ImageFilter.CalculateGaussianMeans(Flat(12, 12, Gray(100)), 2));
 
-            var sigma = ImageFilter.CalculateGaussianMeans(FloatTable(20, 20, 100), 1.0f);
+            var sigma = ImageFilter.CalculateGaussianMeans(Filled<float>(20, 20, 100), 1.0f);
             Assert.Equal(100f, sigma[10, 10], 2);
-            Assert.Equal(sigma, ImageFilter.CalculateGaussianMeansEx(FloatTable(20, 20, 100), 1.0f));
+            Assert.Equal(sigma, ImageFilter.CalculateGaussianMeansEx(Filled<float>(20, 20, 100), 1.0f));
 
             var step = TwoRegions(20, 10, Color.Black, Color.White, Color.White);
             var blurred = ImageFilter.GaussianBlur(step, 1.0f);
@@ -350,13 +350,13 @@ namespace IxviDor.Tests
             var offset = Generic.ConvolveOffset(data, new float[,] { { -1 } }, 128);
             Assert.Equal(118, offset[0, 0]);
             Assert.Equal(38, offset[2, 2]);
-            var offsetFloat = Generic.ConvolveOffset(FloatTable(2, 2, 300), new float[,] { { 1 } }, 128);
+            var offsetFloat = Generic.ConvolveOffset(Filled<float>(2, 2, 300), new float[,] { { 1 } }, 128);
             Assert.Equal(428f, offsetFloat[1, 1]);
 
             // The padded form repeats the edge, so a flat table stays flat everywhere.
             var cross = new float[,] { { 0, 0.25f, 0 }, { 0.25f, 0, 0.25f }, { 0, 0.25f, 0 } };
-            Assert.Equal(FloatTable(4, 5, 90), Generic.ConvolveEx(FloatTable(4, 5, 90), cross));
-            Assert.Equal(255f, Generic.ConvolveEx(FloatTable(2, 2, 300), new float[,] { { 1 } })[0, 0]);
+            Assert.Equal(Filled<float>(4, 5, 90), Generic.ConvolveEx(Filled<float>(4, 5, 90), cross));
+            Assert.Equal(255f, Generic.ConvolveEx(Filled<float>(2, 2, 300), new float[,] { { 1 } })[0, 0]);
         }
 
         [Fact]
@@ -404,7 +404,7 @@ namespace IxviDor.Tests
         [Fact]
         public void MorphologyGrowsAndShrinksBlackAndOrTakesTheMaximum()
         {
-            var table = Table(7, 7, 255);
+            var table = Filled<byte>(7, 7, 255);
             table[3, 3] = 0;
             var dilated = ImageMaths.Dilate(table, 255, 0);
             Assert.Equal(0, dilated[2, 2]);
@@ -414,7 +414,7 @@ namespace IxviDor.Tests
             var eroded = ImageMaths.Erode(dilated, 255, 0);
             Assert.Equal(0, eroded[3, 3]);
             Assert.Equal(255, eroded[2, 2]);
-            Assert.Equal(255, ImageMaths.Erode(Table(3, 3, 0), 255, 0)[0, 0]);
+            Assert.Equal(255, ImageMaths.Erode(Filled<byte>(3, 3, 0), 255, 0)[0, 0]);
 
             var img = Flat(7, 7, Color.White);
             img.SetPixel(3, 3, Color.Black);
@@ -444,7 +444,7 @@ namespace IxviDor.Tests
             Assert.Equal(1f, variance[0, 0], 5);
             var entropy = MatrixMath.CalculateLocalStats(data, 1, new EntropyCalculator());
             Assert.Equal((float)Math.Log(2), entropy[0, 0], 5);
-            Assert.Equal(0f, MatrixMath.CalculateLocalStats(Table(3, 3, 9), 1, new EntropyCalculator())[1, 1]);
+            Assert.Equal(0f, MatrixMath.CalculateLocalStats(Filled<byte>(3, 3, 9), 1, new EntropyCalculator())[1, 1]);
             Assert.Equal(IxviDor.Molecules.Image.Const.MAX_GRAYSCALE_ENTROPY, NativeMath.Entropy(System.Linq.Enumerable.Repeat(1, 256)), 4);
         }
 

@@ -46,18 +46,12 @@ namespace IxviDor.Tests
             return Color.FromArgb(v, v, v);
         }
 
-        public static byte[,] Table(int rows, int cols, byte value)
+        /// <summary>
+        /// A rows x cols table holding value in every cell.
+        /// </summary>
+        public static T[,] Filled<T>(int rows, int cols, T value)
         {
-            var t = new byte[rows, cols];
-            for (int i = 0; i < rows; i++)
-                for (int j = 0; j < cols; j++)
-                    t[i, j] = value;
-            return t;
-        }
-
-        public static float[,] FloatTable(int rows, int cols, float value)
-        {
-            var t = new float[rows, cols];
+            var t = new T[rows, cols];
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
                     t[i, j] = value;
