@@ -37,7 +37,7 @@ namespace IxviDor.Molecules.MachineLearning
 		/// </summary>
 		public int GetWinningClassId(List<float> dists, List<int> clIds, int k, int clCount)
 		{
-			Dictionary<int, int> votes = new Dictionary<int, int>(clCount);
+			Dictionary<int, int> votes = new Dictionary<int, int>();
 			int winner = -1;
 			for (int i = 0; i < k && i < clIds.Count; i++)
 			{

@@ -22,13 +22,13 @@ namespace IxviDor.Molecules.Image
         /// <summary>
         /// Share of the pixels the random sampler picks.
         /// </summary>
-        public const float RANDOM_POINTS_RATE = 0.1f;
+        private const float RANDOM_POINTS_RATE = 0.1f;
         /// <summary>
         /// A peak is kept when its response is above this share of the strongest peak's.
         /// </summary>
-        public const float PEAK_THRESHOLD_RATE = 0.1f;
-        public const float LOG_SIGMA = 1.4f;
-        public const int DOG_RADIUS = 2;
+        private const float PEAK_THRESHOLD_RATE = 0.1f;
+        private const float LOG_SIGMA = 1.4f;
+        private const int DOG_RADIUS = 2;
 
         /// <summary>
         /// Runs the named detector on the image. An empty list means that no point was found and
