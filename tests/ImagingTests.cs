@@ -178,7 +178,7 @@ namespace IxviDor.Tests
         }
 
         [Fact]
-        public void BinarizeAndColourSelectionWorkOnEveryByte()
+        public void BinarizeAndColourSelectionWorkOnEveryPixelOfEveryRow()
         {
             var bmp = Flat(4, 2, Gray(100));
             bmp.SetPixel(1, 0, Gray(200));
@@ -186,14 +186,26 @@ namespace IxviDor.Tests
             Assert.Equal(255, bin.GetPixel(1, 0).R);
             Assert.Equal(0, bin.GetPixel(0, 0).G);
 
-            var keep = (Bitmap)bmp.Clone();
-            ImageFilter.LeaveColors(keep, new List<Color> { Gray(200) });
-            Assert.Equal(200, keep.GetPixel(1, 0).R);
-            Assert.Equal(0, keep.GetPixel(2, 1).R);
+            // 5 pixels make 15 bytes a row, padded to 16.
+            var strip = Flat(5, 3, Gray(200));
+            Color red = Color.FromArgb(255, 0, 0), blue = Color.FromArgb(0, 0, 255);
+            strip.SetPixel(0, 0, red);
+            strip.SetPixel(1, 0, Color.FromArgb(0, 255, 0));
+            strip.SetPixel(2, 0, blue);
+            strip.SetPixel(3, 0, Color.White);
+            var keep = (Bitmap)strip.Clone();
+            ImageFilter.LeaveColors(keep, new List<Color> { red, Gray(200) });
+            Assert.Equal(red.ToArgb(), keep.GetPixel(0, 0).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), keep.GetPixel(2, 0).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), keep.GetPixel(3, 0).ToArgb());
+            for (int y = 1; y < 3; y++)
+                for (int x = 0; x < 5; x++)
+                    Assert.Equal(200, keep.GetPixel(x, y).B);
 
-            ImageFilter.ExcludeColors(bmp, new List<Color> { Gray(200) });
-            Assert.Equal(0, bmp.GetPixel(1, 0).R);
-            Assert.Equal(100, bmp.GetPixel(2, 1).R);
+            ImageFilter.ExcludeColors(strip, new List<Color> { red });
+            Assert.Equal(Color.Black.ToArgb(), strip.GetPixel(0, 0).ToArgb());
+            Assert.Equal(blue.ToArgb(), strip.GetPixel(2, 0).ToArgb());
+            Assert.Equal(200, strip.GetPixel(4, 2).G);
         }
 
         [Fact]
@@ -222,6 +234,50 @@ namespace IxviDor.Tests
         }
 
         [Fact]
+        public void SobelGivesTheSameEdgesOnEightBitAndTwentyFourBitImages()
+        {
+            var rgb = TwoRegions(10, 6, Color.Black, Gray(200), Gray(200));
+            var indexed = new Bitmap(10, 6, PixelFormat.Format8bppIndexed);
+            var palette = indexed.Palette;
+            for (int i = 0; i < 256; i++)
+                palette.Entries[i] = Gray(i);
+            indexed.Palette = palette;
+            var rows = Filled<byte>(6, 10, 0);
+            for (int y = 0; y < 6; y++)
+                for (int x = 5; x < 10; x++)
+                    rows[y, x] = 200;
+            WriteIndices(indexed, rows);
+
+            ImageFilter.EdgeDetector.Sobel(rgb, 10f);
+            ImageFilter.EdgeDetector.Sobel(indexed, 10f);
+            var result = ReadIndices(indexed);
+            Assert.Equal(200, result[3, 5]);
+            for (int y = 0; y < 6; y++)
+                for (int x = 0; x < 10; x++)
+                    Assert.Equal(rgb.GetPixel(x, y).R, result[y, x]);
+        }
+
+        private static void WriteIndices(Bitmap bmp, byte[,] rows)
+        {
+            var data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 0; x < bmp.Width; x++)
+                    System.Runtime.InteropServices.Marshal.WriteByte(data.Scan0, y * data.Stride + x, rows[y, x]);
+            bmp.UnlockBits(data);
+        }
+
+        private static byte[,] ReadIndices(Bitmap bmp)
+        {
+            var rows = new byte[bmp.Height, bmp.Width];
+            var data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
+            for (int y = 0; y < bmp.Height; y++)
+                for (int x = 0; x < bmp.Width; x++)
+                    rows[y, x] = System.Runtime.InteropServices.Marshal.ReadByte(data.Scan0, y * data.Stride + x);
+            bmp.UnlockBits(data);
+            return rows;
+        }
+
+        [Fact]
         public void SobelRejectsAnUnsupportedPixelFormat()
         {
             Assert.Throws<Exception>(() => ImageFilter.EdgeDetector.Sobel(new Bitmap(4, 4, PixelFormat.Format32bppRgb), 0));
@@ -240,6 +296,14 @@ namespace IxviDor.Tests
             var free = ImageFilter.GaborFilter.CreateFilterMaskScaleFree(new Size(3, 3), 0.5f, 0, 0, env);
             Assert.Equal(2f, free[1, 1], 5);
             Assert.Equal(-2 * Math.Exp(-Math.PI * 0.01), free[1, 2], 4);
+
+            // Stepping by 1/3 in float overshoots 1 unless the loops allow for it.
+            var seven = ImageFilter.GaborFilter.CreateFilterMaskScaleFree(new Size(7, 7), 0, 0, 0, env);
+            for (int i = 0; i < 7; i++)
+            {
+                Assert.NotEqual(0f, seven[0, i]);
+                Assert.NotEqual(0f, seven[i, 6]);
+            }
         }
 
         [Fact]
@@ -381,11 +445,13 @@ namespace IxviDor.Tests
             Assert.Equal(2, markers[1].radius);
 
             var img = Flat(20, 20, Color.Black);
-            var marked = Generic.SetMarkers(img, new List<CircleMarker> { new CircleMarker(5, 5, 3) });
-            // The circle's box starts at (5, 5) and is 7 wide, so its left-most point is (5, 8).
-            Assert.Equal(Color.Green.ToArgb(), marked.GetPixel(5, 8).ToArgb());
-            Assert.Equal(Color.Black.ToArgb(), marked.GetPixel(8, 8).ToArgb());
-            Assert.Equal(Color.Black.ToArgb(), img.GetPixel(5, 8).ToArgb());
+            var marked = Generic.SetMarkers(img, new List<CircleMarker> { new CircleMarker(10, 10, 3) });
+            // The circle of radius 3 is centred on (10, 10).
+            Assert.Equal(Color.Green.ToArgb(), marked.GetPixel(7, 10).ToArgb());
+            Assert.Equal(Color.Green.ToArgb(), marked.GetPixel(13, 10).ToArgb());
+            Assert.Equal(Color.Green.ToArgb(), marked.GetPixel(10, 7).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), marked.GetPixel(10, 10).ToArgb());
+            Assert.Equal(Color.Black.ToArgb(), img.GetPixel(7, 10).ToArgb());
 
             Generic.FillRows(img, Color.Red, 2, 4);
             Assert.Equal(Color.Red.ToArgb(), img.GetPixel(19, 3).ToArgb());
@@ -415,6 +481,15 @@ namespace IxviDor.Tests
             Assert.Equal(0, eroded[3, 3]);
             Assert.Equal(255, eroded[2, 2]);
             Assert.Equal(255, ImageMaths.Erode(Filled<byte>(3, 3, 0), 255, 0)[0, 0]);
+
+            var block = Filled<byte>(9, 9, 200);
+            for (int i = 2; i < 7; i++)
+                for (int j = 2; j < 7; j++)
+                    block[i, j] = 50;
+            var shrunk = ImageMaths.Erode(block, 200, 50);
+            Assert.Equal(50, shrunk[3, 3]);
+            Assert.Equal(50, shrunk[5, 5]);
+            Assert.Equal(200, shrunk[2, 2]);
 
             var img = Flat(7, 7, Color.White);
             img.SetPixel(3, 3, Color.Black);

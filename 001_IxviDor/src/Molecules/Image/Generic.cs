@@ -276,10 +276,10 @@ namespace IxviDor.Molecules.Image
             Pen redPen = new Pen(Color.Green, 1);
             foreach (CircleMarker marker in markers)
             {
-                // DrawEllipse takes a bounding box, so marker.point is its top-left corner. Radius
-                // 3 gives a 7x7 box from (x, y).
-                int diam = marker.radius * 2 + 1;
-                g.DrawEllipse(redPen, marker.point.X, marker.point.Y, diam, diam);
+                // DrawEllipse takes a bounding box, so the box starts one radius before marker.point
+                // and the circle is centred on it.
+                int diam = marker.radius * 2;
+                g.DrawEllipse(redPen, marker.point.X - marker.radius, marker.point.Y - marker.radius, diam, diam);
             }
             return retImg;
         }

@@ -538,9 +538,7 @@ namespace IxviDor.Molecules.Image
         }
 
         /// <summary>
-        /// This changes the image in place and blacks out every pixel not listed in colors. Because
-        /// the buffer runs over padding bytes, rows whose stride is not a multiple of 3 drift out
-        /// of pixel alignment.
+        /// This changes the image in place and blacks out every pixel not listed in colors.
         /// </summary>
         public static void LeaveColors(Bitmap image, List<Color> colors)
         {
@@ -552,12 +550,13 @@ namespace IxviDor.Molecules.Image
 
             System.Runtime.InteropServices.Marshal.Copy(data.Scan0, buffer, 0, bytes);
 
-            for (int i = 0; i + 2 < bytes; i += 3)
+            for (int y = 0; y < image.Height; y++)
+            for (int i = y * data.Stride; i < y * data.Stride + image.Width * 3; i += 3)
             {
                 // Color.FromArgb sets alpha to 255, and Contains compares with Color.Equals, which
                 // also checks known-colour names. A named colour such as Color.Red may therefore
                 // not equal a matching RGB value built from bytes.
-                if (!colors.Contains(Color.FromArgb(buffer[i], buffer[i + 1], buffer[i + 2])))
+                if (!colors.Contains(Color.FromArgb(buffer[i + 2], buffer[i + 1], buffer[i])))
                 {
                     buffer[i + 2] = buffer[i + 1] = buffer[i] = 0;
                 }
@@ -570,7 +569,7 @@ namespace IxviDor.Molecules.Image
 
         /// <summary>
         /// The inverse of LeaveColors: listed colours are set to black in place, everything else is
-        /// kept. The same byte-order and stride caveats apply.
+        /// kept.
         /// </summary>
         public static void ExcludeColors(Bitmap image, List<Color> colors)
         {
@@ -582,9 +581,10 @@ namespace IxviDor.Molecules.Image
 
             System.Runtime.InteropServices.Marshal.Copy(data.Scan0, buffer, 0, bytes);
 
-            for (int i = 0; i + 2 < bytes; i += 3)
+            for (int y = 0; y < image.Height; y++)
+            for (int i = y * data.Stride; i < y * data.Stride + image.Width * 3; i += 3)
             {
-                Color temporaryColor = Color.FromArgb(buffer[i], buffer[i + 1], buffer[i + 2]);
+                Color temporaryColor = Color.FromArgb(buffer[i + 2], buffer[i + 1], buffer[i]);
                 
                 if (colors.Contains(temporaryColor))
                 {
@@ -917,9 +917,7 @@ namespace IxviDor.Molecules.Image
 
                     // lock source bitmap data
                     Rectangle rect = new Rectangle(0, 0, image.Size.Width, image.Size.Height);
-                    // The bitmap is locked as 24bpp even though the indexing below assumes one
-                    // byte per pixel, so it reads the first third of each converted row.
-                    BitmapData data = image.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+                    BitmapData data = image.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format8bppIndexed);
 
                     int bytes = image.Height * data.Stride;
                     byte[] buffer = new byte[bytes];
@@ -974,6 +972,9 @@ namespace IxviDor.Molecules.Image
                             {
                                 values[0] = values[1];
                             }
+
+                            // do some strange kinda averaging
+                            values[0] = values[0] / 3.0f + 0.5f;
 
                             // do thresholding
                             byte color;
@@ -1316,10 +1317,7 @@ namespace IxviDor.Molecules.Image
                 float stepV = 2.0f / (maskSize.Height - 1);
                 float invStepV = 1.0f / stepV;
 
-                // The stepping accumulates in float, so rounding can make the last step overshoot
-                // 1 and skip the edge row or column. The rounded index assignment below relies on
-                // the values landing close to whole steps.
-                for (float V = -1; V <= 1; V += stepV)
+                for (float V = -1; V <= 1 + stepV / 2; V += stepV)
                 {
                     // calculation of the value in the "pixel outer" loop
                     float y = (maskSize.Height - (V + 1.0f) * invStepV - 1); // equals to [0, ..., maskSize.Height]
@@ -1327,7 +1325,7 @@ namespace IxviDor.Molecules.Image
                     // equivalent of 2nd for-loop
                     // iterate over the existing plane  
                     // that ranges from -1 to 1
-                    for (float U = -1; U <= 1; U += stepU)
+                    for (float U = -1; U <= 1 + stepU / 2; U += stepU)
                     {
                         // get x in normal coords equivalent of "U"
                         float x = (U + 1) * invStepU;

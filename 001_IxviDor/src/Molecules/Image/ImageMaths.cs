@@ -116,8 +116,8 @@ namespace IxviDor.Molecules.Image
 
         #region Erode under table-bitmap duality.
         /// <summary>
-        /// A pixel becomes blackLvl only if it and all eight neighbours are exactly 0, whatever
-        /// blackLvl is. Everything else, including the frame, becomes whiteLvl.
+        /// A pixel becomes blackLvl only if it and all eight neighbours equal blackLvl exactly.
+        /// Everything else, including the frame, becomes whiteLvl.
         /// </summary>
         public static byte[,] Erode(byte[,] table, byte whiteLvl, byte blackLvl)
         {
@@ -129,15 +129,15 @@ namespace IxviDor.Molecules.Image
             {
                 for (int j = 1; j < width - 1; j++)
                 {
-                    if (table[i, j] == 0 &&
-                        table[i - 1, j - 1] == 0 &&
-                        table[i - 1, j] == 0 &&
-                        table[i - 1, j + 1] == 0 &&
-                        table[i, j - 1] == 0 &&
-                        table[i, j + 1] == 0 &&
-                        table[i + 1, j - 1] == 0 &&
-                        table[i + 1, j] == 0 &&
-                        table[i + 1, j + 1] == 0)
+                    if (table[i, j] == blackLvl &&
+                        table[i - 1, j - 1] == blackLvl &&
+                        table[i - 1, j] == blackLvl &&
+                        table[i - 1, j + 1] == blackLvl &&
+                        table[i, j - 1] == blackLvl &&
+                        table[i, j + 1] == blackLvl &&
+                        table[i + 1, j - 1] == blackLvl &&
+                        table[i + 1, j] == blackLvl &&
+                        table[i + 1, j + 1] == blackLvl)
                         outData[i, j] = blackLvl;
                     else
                         outData[i, j] = whiteLvl;
