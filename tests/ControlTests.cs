@@ -75,7 +75,7 @@ namespace IxviDor.Tests
                     && props.UseLocalBrightnessEntropy && props.UseLocalEdgeOrientation);
                 Assert.False(props.UseVectorQuantization);
                 Assert.Equal(new[] { 256, 2, 100 }, new[] { props.MaxImageDimension, props.Radius, props.MaxQuantizationVectorsCount });
-                string date = "_" + DateTime.Now.ToShortDateString();
+                string date = "_" + DateTime.Now.ToString("yyyy-MM-dd");
                 Assert.Equal("_" + ImageAnalysis.POINT_DETECTORS[1] + "_reduce256_r2_color_ent_var_edge" + date, panel.GetFilenameSuffix());
 
                 Find<CheckBox>(panel, "LocalEntropyCheck").Checked = false;
@@ -91,6 +91,7 @@ namespace IxviDor.Tests
                 Assert.Equal(new[] { 0, 3, 16 }, new[] { props.MaxImageDimension, props.Radius, props.MaxQuantizationVectorsCount });
                 Assert.Equal(ImageAnalysis.POINT_DETECTORS[0], props.PointDetectorName);
                 Assert.Equal("_" + ImageAnalysis.POINT_DETECTORS[0] + "_r3_var_edge_net4" + date, panel.GetFilenameSuffix());
+                File.WriteAllText(Path.Combine(NewFolder(), "descr" + panel.GetFilenameSuffix() + ".txt"), "");
                 Assert.False(Find<NumericUpDown>(panel, "MaxImageSizeNumeric").Enabled);
                 Assert.True(Find<NumericUpDown>(panel, "KohonenNetSize").Visible);
             }
@@ -148,6 +149,9 @@ namespace IxviDor.Tests
                 Assert.Equal(new[] { image, "1" }, lines[0]);
                 Assert.Single(lines.Single(l => l[0].EndsWith("eel.bmp")));
                 Assert.Equal(new[] { image, "1" }, File.ReadAllLines(saved)[0].Split('\t'));
+                // Loading what was saved adds no row, not even for the file with no category.
+                ClickAndChooseFile(table, "LoadCatInfoBtn", saved);
+                Assert.Equal(5, table.Count - 1);
 
                 ClickAndChooseFile(table, "ClearBtn", null);
                 Assert.Equal(0, table.Count - 1);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using IxviDor.Atomics;
 using Xunit;
@@ -37,6 +38,25 @@ namespace IxviDor.Tests
             return px;
         }
 
+        /// <summary>
+        /// A 160 x 120 byte list, row-major, in which each pixel holds its row number.
+        /// </summary>
+        private static byte[] RowNumbers()
+        {
+            var px = new byte[160 * 120];
+            for (int i = 0; i < px.Length; i++)
+                px[i] = (byte)(i / 160);
+            return px;
+        }
+
+        /// <summary>
+        /// Count, mean, standard deviation, minimum and maximum, read back from the stats string.
+        /// </summary>
+        private static float[] Figures(Stats stats)
+        {
+            return Array.ConvertAll(stats.GetStatsString().Split('\t'), f => float.Parse(f, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         #region Job 9: region geometry
         [Fact]
         public void RectangleMeasuresMovesAndAveragesItsPixels()
@@ -62,6 +82,21 @@ namespace IxviDor.Tests
             Assert.Equal(33.5f, box.CalculateStats(shorts, new Size(8, 6), 2, 1).Mean, 4);
             Assert.Equal(33.5f, box.CalculateStats(ints, new Size(8, 6), 2, 1).Mean, 4);
             Assert.Throws<Exception>(() => box.CalculateStats(new float[48], new Size(8, 6), 1, 1));
+        }
+
+        [Fact]
+        public void RectangleStatsTakeOnlyThePixelsReadInsideTheImage()
+        {
+            var size = new Size(160, 120);
+            var bytes = new byte[160 * 120];
+            var ints = new int[bytes.Length];
+            for (int i = 0; i < bytes.Length; i++)
+                ints[i] = bytes[i] = 200;
+            Assert.Equal(new[] { 25f, 200, 0, 200, 200 }, Figures(Rect(-5, -5, 4, 4).CalculateStats(bytes, size, 1, 1)));
+            Assert.Equal(new[] { 25f, 200, 0, 200, 200 }, Figures(Rect(-5, -5, 4, 4).CalculateStats(ints, size, 1, 1)));
+            Assert.Equal(new[] { 81f, 200, 0, 200, 200 }, Figures(Rect(41, 21, 59, 39).CalculateStats(bytes, size, 2, 1)));
+            Assert.Equal(new[] { 100f, 200, 0, 200, 200 }, Figures(Rect(10.6f, 10.6f, 20.4f, 20.4f).CalculateStats(bytes, size, 1, 1)));
+            Assert.Equal(new[] { 50f, 200, 0, 200, 200 }, Figures(Rect(155, 10, 164, 19).CalculateStats(bytes, size, 1, 1)));
         }
 
         [Fact]
@@ -134,6 +169,10 @@ namespace IxviDor.Tests
             var tall = new Mol.CircleRoi { Corner1 = new PointF(6, 10), Corner2 = new PointF(18, 30) };
             Assert.Equal(100f, tall.CalculateStats(shorts, new Size(24, 40), 1, 2).Mean);
             Assert.Equal(0f, new Mol.CircleRoi { Corner2 = new PointF(5, 5) }.CalculateStats(px, new Size(40, 24), 1, 2).Mean);
+
+            var rows = Figures(new Mol.CircleRoi { Corner1 = new PointF(60, 10), Corner2 = new PointF(100, 50) }
+                .CalculateStats(RowNumbers(), new Size(160, 120), 1, 1));
+            Assert.Equal(new[] { 30f, 10, 50 }, new[] { rows[1], rows[3], rows[4] });
         }
 
         [Fact]
@@ -195,6 +234,23 @@ namespace IxviDor.Tests
             Assert.Equal(100f, square.CalculateStats(px, new Size(20, 16), 2, 1).Mean);
             Assert.Equal(100f, square.CalculateStats(Array.ConvertAll(px, b => (ushort)b), new Size(20, 16), 2, 1).Mean);
         }
+
+        [Fact]
+        public void PolygonStatsTakeEveryRowOfThePolygonAndNoRowPastTheImage()
+        {
+            var size = new Size(160, 120);
+            var square = new Mol.FlexibleRoi();
+            square.Points.AddRange(new[] { new PointF(10, 10), new PointF(30, 10), new PointF(30, 30), new PointF(10, 30) });
+            Assert.Equal(new[] { 441f, 20, 10, 30 }, Figures(square.CalculateStats(RowNumbers(), size, 1, 1)).Where((f, i) => i != 2));
+
+            var triangle = new Mol.FlexibleRoi();
+            triangle.Points.AddRange(new[] { new PointF(20, 60), new PointF(80, 60), new PointF(20, 110) });
+            Assert.Equal(110f, Figures(triangle.CalculateStats(RowNumbers(), size, 1, 1))[4]);
+
+            var bottom = new Mol.FlexibleRoi();
+            bottom.Points.AddRange(new[] { new PointF(10, 100), new PointF(30, 100), new PointF(30, 119), new PointF(10, 119) });
+            Assert.Equal(119f, Figures(bottom.CalculateStats(RowNumbers(), size, 1, 1))[4]);
+        }
         #endregion
 
         #region Job 10: draw regions of interest
@@ -225,6 +281,17 @@ namespace IxviDor.Tests
             // The handle box around the top-left corner.
             Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(7, 12).ToArgb());
             Assert.Equal(new PointF(50, 40), ((Mol.RectRoi)copy.Roi).Corner2);
+
+            // A region with a corner still unset draws nothing, not even its name.
+            foreach (var unset in new[] { new Mol.RectRoi(), new Mol.RectRoi { Corner1 = new PointF(30, 30) } })
+            {
+                bmp = Canvas();
+                using (var g = Graphics.FromImage(bmp))
+                    new Comp.RectRoi(unset, Color.Red, Color.Blue).Draw(g);
+                for (int y = 0; y < 60; y++)
+                    for (int x = 0; x < 80; x++)
+                        Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(x, y).ToArgb());
+            }
         }
 
         [Fact]
@@ -277,6 +344,13 @@ namespace IxviDor.Tests
             Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(14, 13).ToArgb());
             Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(30, 40).ToArgb());
             Assert.Equal(3, ((Mol.FlexibleRoi)copy.Roi).Points.Count);
+
+            // The vertex picked on the model gets a white ring.
+            mol.CheckRoiNodeSelection(new PointF(51, 41), 2);
+            bmp = Flat(80, 60, Color.Black);
+            using (var g = Graphics.FromImage(bmp))
+                roi.Draw(g);
+            Assert.Equal(Color.White.ToArgb(), bmp.GetPixel(53, 40).ToArgb());
         }
         #endregion
     }

@@ -13,8 +13,6 @@ namespace IxviDor.Compounds.Image
 		private const int POINT_SIZE = 3;
 		private const int START_POINT_RADIUS = 2;
 
-		private PointF selectedPoint = PointF.Empty;
-
 		protected FlexibleRoi ()
 		{
 		}
@@ -76,6 +74,7 @@ namespace IxviDor.Compounds.Image
 			g.DrawString (id, font, brush, rect.X + rect.Width * 0.5f - size.Width * 0.5f, rect.Y + rect.Height * 0.5f - size.Height * 0.5f);
 
 			// The highlighted vertex is only drawn while the region is selected.
+			PointF selectedPoint = _roi.SelectedPoint;
 			if (!selectedPoint.IsEmpty && isSelected) {
 				Rectangle r = new Rectangle ();
 				r.X = (int)(selectedPoint.X - POINT_SIZE);

@@ -269,7 +269,7 @@ namespace IxviDor.Compounds.Image
                             row.Cells[1].Value = parts[1];
                         else if (parts.Length > 1)
                             dataGrid.Rows.Add(parts[0], parts[1]);
-                        else
+                        else if (row == null)
                             dataGrid.Rows.Add(parts[0]);
                     }
                 }

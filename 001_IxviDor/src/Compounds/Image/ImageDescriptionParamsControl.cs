@@ -338,8 +338,7 @@ namespace IxviDor.Compounds.Image
         /// <summary>
         /// Builds a suffix that records every option, e.g. "_" + detector +
         /// "_reduce256_r2_color_ent_var_edge" + "_" + the date. The order of the flags is fixed.
-        /// The date comes from the current culture's short date format, so its form varies by
-        /// machine.
+        /// The date is written as yyyy-MM-dd, so the suffix holds no path separator.
         /// </summary>
         public string GetFilenameSuffix()
         {
@@ -353,7 +352,7 @@ namespace IxviDor.Compounds.Image
             s += (LocalVarianceCheck.Checked) ? "_var" : "";
             s += (EdgeCheck.Checked) ? "_edge" : "";
             s += (UseQuantizationCheck.Checked) ? "_net" + KohonenNetSize.Value : "";
-            s = s + "_" + System.DateTime.Now.ToShortDateString();
+            s = s + "_" + System.DateTime.Now.ToString("yyyy-MM-dd");
             return s;
         }
     }

@@ -48,9 +48,7 @@ namespace IxviDor.Compounds.Image
             PointF p1 = rRoi.Corner1;
             PointF p2 = rRoi.Corner2;
 
-            // Skips drawing only when the first corner is unset but the second is set, so a region
-            // whose two corners are both unset still draws as an empty rectangle at the origin.
-            if (p1 == PointF.Empty && p2 != PointF.Empty) return;
+            if (p1 == PointF.Empty || p2 == PointF.Empty) return;
 
             PointF centerPoint = (p1.X < p2.X) ? p1 : p2;
             centerPoint.Y = (p1.Y < p2.Y) ? p1.Y : p2.Y;

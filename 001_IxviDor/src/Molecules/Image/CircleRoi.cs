@@ -202,10 +202,8 @@ namespace IxviDor.Molecules.Image
 			int arraySize = 0;
 			foreach (IxviDor.Atomics.Line l in lines) {
 				IxviDor.Atomics.Line line = l;
-				// Each row adds its rounded width, so the buffer holds one pixel fewer per row
-				// than the inclusive copy loop below would take; the j bound stops the copy at
-				// that size.
-				arraySize += (int)(line.End.X - line.Begin.X + 0.5);
+				// Each row adds its run counted inclusively, as the copy loop below takes it.
+				arraySize += (int)(line.End.X - line.Begin.X + 0.5) + 1;
 			}
 			
 			IxviDor.Atomics.Stats stats;

@@ -47,6 +47,14 @@ namespace IxviDor.Molecules.Image
             get { return m_bIsClosed; }
         }
 
+        /// <summary>
+        /// The vertex picked by CheckRoiNodeSelection, or PointF.Empty when none is.
+        /// </summary>
+        public PointF SelectedPoint
+        {
+            get { return m_ptSelectedPoint; }
+        }
+
         public bool ChangeNodesMode
         {
             get { return m_bChangeNodesMode; }
@@ -188,9 +196,8 @@ namespace IxviDor.Molecules.Image
                 pts.m_arrPoints.Add(new PointF(pt.X / scale, pt.Y / scale));
                 c++;
             }
-            // The scan box starts as the whole image and only grows to take in vertices outside
-            // it, so every row and column of the image is tested.
-            int top = 0, left = 0, bottom = size.Height, right = size.Width;
+            // The scan box is the polygon's own extent.
+            int top = int.MaxValue, left = int.MaxValue, bottom = int.MinValue, right = int.MinValue;
 
             foreach (var pt in pts.m_arrPoints)
             {
@@ -237,7 +244,7 @@ namespace IxviDor.Molecules.Image
                     }
                 }
                 // A run left open at the end of a row is still added, with End equal to Begin, so
-                // it adds no pixels.
+                // it adds its one pixel.
                 if (ln.Begin != PointF.Empty)
                 {
                     lines.Add(ln);
@@ -248,10 +255,9 @@ namespace IxviDor.Molecules.Image
             foreach (var line in lines)
             {
                 var ln = line;
-                // Run lengths are rounded to the nearest pixel. For example, Begin.X 10 and End.X
-                // 14 gives (int)(4.5) = 4 values, while the read loop below covers columns 10 to
-                // 14, which is 5. The c < valsCount check stops the extra reads.
-                valsCount += (int)(ln.End.X - ln.Begin.X + 0.5);
+                // Runs are counted inclusively, as the read loop below takes them: Begin.X 10 and
+                // End.X 14 give 5 values.
+                valsCount += (int)(ln.End.X - ln.Begin.X + 0.5) + 1;
             }
 
 

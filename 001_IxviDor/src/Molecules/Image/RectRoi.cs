@@ -172,15 +172,12 @@ namespace IxviDor.Molecules.Image
 
 			IxviDor.Atomics.Stats stats;
 			// Buffer size counts rows and columns inclusively: a box from (2,2) to (5,4) gives
-			// (2+1)*(3+1) = 12 pixels. Clipping to the image can leave trailing zeros in the
-			// buffer that still go into the stats.
+			// (2+1)*(3+1) = 12 pixels. Only the values read go into the stats.
 			int size1 = ((int)(toPoint.Y - fromPoint.Y + 0.5) + 1) * ((int)(toPoint.X - fromPoint.X + 0.5) + 1);
 
-			// Only the ushort branch clamps the start to zero; the byte and int branches index
-			// from the unclamped start.
+			fromPoint.Y = Math.Max (fromPoint.Y, 0);
+			fromPoint.X = Math.Max (fromPoint.X, 0);
 			if (pixels[0] is ushort) {
-				fromPoint.Y = Math.Max (fromPoint.Y, 0);
-				fromPoint.X = Math.Max (fromPoint.X, 0);
 				ushort[] upx = new ushort[size1];
 				int j = 0;
 				// Rows and columns stop at the image size and at the buffer length, so a box
@@ -191,6 +188,7 @@ namespace IxviDor.Molecules.Image
 						upx[j] = (ushort)pixels[py + x];
 					}
 				}
+				Array.Resize (ref upx, j);
 				stats = IxviDor.Atomics.VectorMath.CalculateStats (upx);
 			} else if (pixels[0] is byte) {
 				byte[] bpx = new byte[size1];
@@ -201,6 +199,7 @@ namespace IxviDor.Molecules.Image
 						bpx[j] = (byte)pixels[py + x];
 					}
 				}
+				Array.Resize (ref bpx, j);
 				stats = IxviDor.Atomics.VectorMath.CalculateStats (bpx);
 			} else if (pixels[0] is int) {
 				int[] ipx = new int[size1];
@@ -211,6 +210,7 @@ namespace IxviDor.Molecules.Image
 						ipx[j] = (int)pixels[py + x];
 					}
 				}
+				Array.Resize (ref ipx, j);
 				stats = IxviDor.Atomics.VectorMath.CalculateStats (ipx);		
 			} else
 				throw new System.Exception ("[CircleRoi.CalculateActivity] exception: Unsupported data type.");
