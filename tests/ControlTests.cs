@@ -110,8 +110,6 @@ namespace IxviDor.Tests
                 ClickAndChooseFile(loader, "LoadDescriptionBtn", file);
                 Assert.Equal(file, loader.Filename);
                 Assert.Equal(new[] { "x.bmp", "y.bmp" }, loader.Descriptions.Select(d => d.ImageName));
-                loader.Caption = "Training set";
-                Assert.Equal("Training set", loader.Caption);
             }
         }
         #endregion

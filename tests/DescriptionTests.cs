@@ -132,6 +132,14 @@ namespace IxviDor.Tests
             string header;
             Assert.Equal(80, descr.ConvertToPixelProperties(new Size(10, 8), out header).Count);
             Assert.Equal(descr.GetPixelFeaturesHeader(), header);
+
+            // Features that are the same everywhere normalise to 0, so the same file is 0 apart.
+            Assert.All(sparse.PixelProperties, row => Assert.All(row, v => Assert.Equal(0f, v)));
+            var again = SparseImageDescription.CreateFromFile(file, props);
+            Assert.Equal(0f, ImageDescriptionElements.CalculateDistances(new[] { sparse, again })[0, 1]);
+            var redBlack = SparseImageDescription.CreateFromFile(SaveBmp(TwoRegions(20, 12, Color.Red, Color.Black, Color.Black), "rb.bmp"),
+                AllFeatures(ImageAnalysis.RANDOM_POINTS, false));
+            Assert.All(redBlack.PixelProperties, row => Assert.All(row, v => Assert.InRange(v, 0f, 1f)));
         }
 
         [Fact]
@@ -329,6 +337,32 @@ namespace IxviDor.Tests
             map.Train(100, false);
             AssertNearBothClusters(map.GetResultingWeights());
             Assert.Equal(100, map.TrainingError.Count);
+        }
+
+        [Fact]
+        public void OneHighMapsTrainToFiniteWeights()
+        {
+            var data = TwoClusters();
+            var single = new KohonenMap { Dimensions = new Size(1, 1), TrainingData = data };
+            single.TrainBatch(KohonenMap.BATCH_TRAINING_EPOCHS, false);
+            var mean = single.GetResultingWeights().Single();
+            Assert.Equal(data.Average(v => v[0]), mean[0], 3);
+            Assert.Equal(data.Average(v => v[1]), mean[1], 3);
+
+            var row = new KohonenMap { Dimensions = new Size(4, 1), TrainingData = data };
+            row.Train(50, false);
+            Assert.All(row.TrainingError, e => Assert.False(float.IsNaN(e) || float.IsInfinity(e)));
+            Assert.All(row.GetResultingWeights(), w => Assert.All(w, v => Assert.False(float.IsNaN(v) || float.IsInfinity(v))));
+        }
+
+        [Fact]
+        public void BatchTrainingRecordsOneErrorForAnEpochThatGivesNaN()
+        {
+            var data = TwoClusters();
+            data[3] = new[] { float.NaN, 1f };
+            var map = new KohonenMap { Dimensions = new Size(2, 2), TrainingData = data };
+            map.TrainBatch(4, false);
+            Assert.Equal(new[] { 100f, 100f, 100f, 100f }, map.TrainingError);
         }
 
         [Fact]

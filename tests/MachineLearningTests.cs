@@ -130,6 +130,32 @@ namespace IxviDor.Tests
             Assert.Equal(expected, IxviDor.Performance.MachineLearning.TestAlgorithm(pool[0], test));
             Assert.Equal(expected.Values, test.Select(s => s.ClassID));
             Assert.Equal(expected, MachineLearningElements.TestAlgorithm(pool[2], test));
+
+            var data = Samples(10, 6);
+            var recorders = new List<IClassifier> { new Recorder(), new Recorder(), new Recorder() };
+            IxviDor.Performance.MachineLearning.TrainBagging(data, recorders);
+            var sets = recorders.Select(r => string.Join(",", ((Recorder)r).Data.Select(s => s.Name))).ToList();
+            Assert.All(recorders, r => Assert.Equal(data.Count, ((Recorder)r).Data.Count));
+            Assert.Equal(3, sets.Distinct().Count());
+            Assert.DoesNotContain(string.Join(",", data.Select(s => s.Name)), sets);
+        }
+
+        /// <summary>
+        /// Keeps the list it is trained on.
+        /// </summary>
+        private class Recorder : IClassifier
+        {
+            public List<TrainingSample> Data;
+
+            public void Train(List<TrainingSample> data)
+            {
+                Data = data;
+            }
+
+            public int Recognize(float[,] obj)
+            {
+                return -1;
+            }
         }
         #endregion
 
@@ -322,8 +348,9 @@ namespace IxviDor.Tests
             Assert.Equal((float)(1 / (1 + Math.Exp(-2))), ActivationFunctions.Sigmoid(new[] { 1f }, new[] { 2f }, -1, 2), 6);
             Assert.Equal(7f, ActivationFunctions.Identity(null, new[] { 7f, 8f }, 0, 0));
 
-            var x = LinearRegression.Solve(new float[,] { { 2, 0, 0 }, { 0, 4, 0 }, { 0, 0, -0.5f } }, new[] { 6f, 2f, 1f });
-            Assert.Equal(new[] { 3f, 0.5f, -2f }, x);
+            var x = LinearRegression.Solve(new float[,] { { 2, 1 }, { 1, 3 } }, new[] { 3f, 5f });
+            Assert.Equal(0.8f, x[0], 5);
+            Assert.Equal(1.4f, x[1], 5);
         }
         #endregion
     }

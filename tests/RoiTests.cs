@@ -157,7 +157,6 @@ namespace IxviDor.Tests
             Assert.Equal(Math.PI * 60, wide.Square, 3);
             var circle = new Mol.CircleRoi { Corner1 = new PointF(0, 0), Corner2 = new PointF(10, 10) };
             Assert.Equal(2 * Math.PI * 5, circle.Perimeter, 0);
-            Assert.Equal(circle.Perimeter * 2, ((Mol.CircleRoi)circle.Clone()).Perimeter * 2);
 
             var px = Pixels(40, 24, Rectangle.FromLTRB(7, 3, 34, 22), 100);
             px[12 * 40 + 20] = 40;

@@ -95,7 +95,7 @@ namespace IxviDor.Performance
 
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
-                    ((float[,])m)[i, j] = (((float[,])m)[i, j] - omin) / (omax - omin);
+                    ((float[,])m)[i, j] = (((float[,])m)[i, j] - omin) / (omax > omin ? omax - omin : 1);
         }
 
         /// <summary>

@@ -92,7 +92,8 @@ namespace IxviDor.Molecules.MachineLearning
 					{
 						TrainingError.Add(100);
 					}
-					TrainingError.Add(error);
+					else
+						TrainingError.Add(error);
 					if(error == 0.0f)
 						break;
 						
@@ -130,7 +131,7 @@ namespace IxviDor.Molecules.MachineLearning
 			float min = VectorMath.Min(TrainingData);
 			float max = VectorMath.Max(TrainingData);
 			float wstep = 1.0f / (Dimensions.Width - 1);
-			float hstep = 1.0f / (Dimensions.Height - 1);
+			float hstep = 1.0f / Math.Max(Dimensions.Height - 1, 1);
 			Random rand = new Random();
 			nodes.Clear();
 			for (int y = 0; y < Dimensions.Height; y++)

@@ -15,8 +15,10 @@ namespace IxviDor.Molecules.MachineLearning
 			Matrix x = A.Solve(R);
 			
 			float[] ret = new float[vy.Length];
+			// Row i of A^-1 * diag(y) sums to (A^-1 * y)[i].
 			for (int i = 0; i < vy.Length; i++)
-				ret[i] = (float)x[i, i];
+				for (int j = 0; j < vy.Length; j++)
+					ret[i] += (float)x[i, j];
 			return ret;
 		}
 
