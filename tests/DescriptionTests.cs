@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using IxviDor.Molecules.Image;
 using IxviDor.Molecules.MachineLearning;
 using Xunit;
@@ -181,6 +183,12 @@ namespace IxviDor.Tests
             Assert.Equal("two.bmp", back[1].ImageName);
             Assert.Equal("A\tB", back[0].FeaturesHeader);
             Assert.Equal(descrs[0].PixelProperties, back[0].PixelProperties);
+
+            // A file that holds anything else is refused before its objects are built.
+            string other = Path.Combine(dir, "names.bin");
+            using (var stream = File.Create(other))
+                new BinaryFormatter().Serialize(stream, new List<string> { "one.bmp" });
+            Assert.Throws<SerializationException>(() => ImageDescriptionElements.Deserialize(other));
         }
         #endregion
 

@@ -154,6 +154,9 @@ namespace IxviDor.Tests
 
             var log = ImageFilter.LaplacianOfGaussian.CalculateOffsetFloat(dot, 1.0f, 0);
             Assert.True(log[4, 4] < 0);
+            var wideDot = Flat(15, 15, Color.Black);
+            wideDot.SetPixel(7, 7, Color.White);
+            Assert.True(ImageFilter.LaplacianOfGaussian.CalculateOffsetFloat(wideDot, 1.4f, 0)[7, 7] < 0);
             Assert.Equal(0f, ImageFilter.LaplacianOfGaussian.CalculateOffsetFloat(Flat(9, 9, Gray(80)), 1.0f, 0)[4, 4], 2);
             Assert.Equal(128, ImageFilter.LaplacianOfGaussian.CalculateOffset(Flat(9, 9, Gray(80)), 1.0f)[4, 4]);
             Assert.Equal(0, ImageFilter.LaplacianOfGaussian.Calculate(Flat(9, 9, Gray(80)))[4, 4]);
@@ -225,6 +228,8 @@ namespace IxviDor.Tests
             Assert.Equal(8 * 4, info.WeakEdgeCount + info.MediumEdgeCount + info.StrongEdgeCount);
             Assert.Equal(2 * 4, info.StrongEdgeCount);
             Assert.Equal(info.StrongEdgeCount / 60f, info.StrongEdgeRate, 5);
+            Assert.Equal(1, ImageFilter.EdgeDetector.SobelMod(Flat(5, 4, Color.Black), ref info));
+            Assert.Equal(new[] { 6, 0 }, new[] { info.WeakEdgeCount, info.StrongEdgeCount });
 
             var dot = Flat(5, 5, Color.Black);
             dot.SetPixel(2, 2, Gray(20));

@@ -117,10 +117,11 @@ namespace IxviDor.Tests
             yield return new object[] { BoundingRectPoint.TopRight, 49, 11, 2, 3, 10, 13, 52, 30 };
             yield return new object[] { BoundingRectPoint.BottomLeft, 10, 31, 2, 3, 12, 10, 50, 33 };
             yield return new object[] { BoundingRectPoint.BottomRight, 51, 29, 2, 3, 10, 10, 52, 33 };
-            yield return new object[] { BoundingRectPoint.Top, 30, 10, 0, -4, 10, 6, 50, 30 };
-            yield return new object[] { BoundingRectPoint.Bottom, 31, 30, 0, 4, 10, 10, 50, 34 };
-            yield return new object[] { BoundingRectPoint.Left, 10, 21, -4, 0, 6, 10, 50, 30 };
-            yield return new object[] { BoundingRectPoint.Right, 50, 20, 4, 0, 10, 10, 54, 30 };
+            // A side handle dragged on a slant moves its own edge only.
+            yield return new object[] { BoundingRectPoint.Top, 30, 10, 3, -4, 10, 6, 50, 30 };
+            yield return new object[] { BoundingRectPoint.Bottom, 31, 30, -2, 4, 10, 10, 50, 34 };
+            yield return new object[] { BoundingRectPoint.Left, 10, 21, -4, 5, 6, 10, 50, 30 };
+            yield return new object[] { BoundingRectPoint.Right, 50, 20, 4, -3, 10, 10, 54, 30 };
         }
 
         [Theory]
@@ -172,6 +173,9 @@ namespace IxviDor.Tests
             var rows = Figures(new Mol.CircleRoi { Corner1 = new PointF(60, 10), Corner2 = new PointF(100, 50) }
                 .CalculateStats(RowNumbers(), new Size(160, 120), 1, 1));
             Assert.Equal(new[] { 30f, 10, 50 }, new[] { rows[1], rows[3], rows[4] });
+            // An ellipse with no width has no border to cross, so no row reads a pixel.
+            Assert.Equal(0f, Figures(new Mol.CircleRoi { Corner1 = new PointF(50, 10), Corner2 = new PointF(50, 30) }
+                .CalculateStats(RowNumbers(), new Size(160, 120), 1, 1))[0]);
         }
 
         [Fact]
@@ -249,6 +253,10 @@ namespace IxviDor.Tests
             var bottom = new Mol.FlexibleRoi();
             bottom.Points.AddRange(new[] { new PointF(10, 100), new PointF(30, 100), new PointF(30, 119), new PointF(10, 119) });
             Assert.Equal(119f, Figures(bottom.CalculateStats(RowNumbers(), size, 1, 1))[4]);
+            // Row 120 lies below the image: the rows above it are read, and nothing else.
+            var below = new Mol.FlexibleRoi();
+            below.Points.AddRange(new[] { new PointF(10, 100), new PointF(30, 100), new PointF(30, 120), new PointF(10, 120) });
+            Assert.Equal(new[] { 420f, 100, 119 }, Figures(below.CalculateStats(RowNumbers(), size, 1, 1)).Where((f, i) => i == 0 || i > 2));
         }
         #endregion
 

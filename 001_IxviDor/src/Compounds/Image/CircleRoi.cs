@@ -52,7 +52,10 @@ namespace IxviDor.Compounds.Image
 			var font = new Font ("Arial", 12, FontStyle.Bold);
 			SizeF size = g.MeasureString (text, font);
 			// The label always uses the unselected colour and is centred on the bounding box.
-			g.DrawString (text, font, new SolidBrush (UnselectColor), rect.X + rect.Width * 0.5f - size.Width * 0.5f, rect.Y + rect.Height * 0.5f - size.Height * 0.5f);
+			SolidBrush brush = new SolidBrush (UnselectColor);
+			g.DrawString (text, font, brush, rect.X + rect.Width * 0.5f - size.Width * 0.5f, rect.Y + rect.Height * 0.5f - size.Height * 0.5f);
+			brush.Dispose ();
+			font.Dispose ();
 			
 			// When selected, a dotted bounding box is drawn and then eight solid handle boxes
 			// centred on the corners and edge midpoints, matching the handles hit-tested by the
@@ -89,6 +92,7 @@ namespace IxviDor.Compounds.Image
 				r = new Rectangle ((int)rect.X + halfWidth - SELECTION_BOX_HALFSIZE, (int)rect.Bottom - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
 				g.DrawRectangle (p, r);
 			}
+			p.Dispose ();
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace IxviDor.Compounds.Image
 				r.Y = points[0].Y - START_POINT_RADIUS;
 				r.Width = START_POINT_RADIUS * 2;
 				r.Height = START_POINT_RADIUS * 2;
-				g.DrawEllipse (new Pen (Color.DarkBlue), r);
+				g.DrawEllipse (Pens.DarkBlue, r);
 			}
 			
 			RectangleF rect = IxviDor.Atomics.StructMath.GetBoundingRectangle (points);
@@ -72,6 +72,8 @@ namespace IxviDor.Compounds.Image
 			SizeF size = g.MeasureString (id, font);
 			SolidBrush brush = new SolidBrush(UnselectColor);
 			g.DrawString (id, font, brush, rect.X + rect.Width * 0.5f - size.Width * 0.5f, rect.Y + rect.Height * 0.5f - size.Height * 0.5f);
+			brush.Dispose ();
+			font.Dispose ();
 
 			// The highlighted vertex is only drawn while the region is selected.
 			PointF selectedPoint = _roi.SelectedPoint;
@@ -84,6 +86,7 @@ namespace IxviDor.Compounds.Image
 				p.Color = Color.White;
 				g.DrawEllipse (p, r);
 			}
+			p.Dispose ();
 		}
 
 		/// <summary>
@@ -103,6 +106,7 @@ namespace IxviDor.Compounds.Image
 				Pen p = new Pen (color, 1.5f);
 				p.DashStyle = DashStyle.Dash;
 				g.DrawLine (p, points[points.Count - 1], point);
+				p.Dispose ();
 			}
 		}
 	}

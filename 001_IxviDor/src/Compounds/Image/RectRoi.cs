@@ -74,9 +74,12 @@ namespace IxviDor.Compounds.Image
 
             // The label is centred in the region using the measured string size, and it always
             // uses the unselected color.
-            g.DrawString(s, drawFont, new SolidBrush(this.UnselectColor), 
+            SolidBrush brush = new SolidBrush(this.UnselectColor);
+            g.DrawString(s, drawFont, brush, 
                 region.X + region.Width * 0.5f - strSize.Width * 0.5f, 
                 region.Y + region.Height * 0.5f - strSize.Height * 0.5f);
+            brush.Dispose();
+            drawFont.Dispose();
 
             if (this.isSelected)
             {
@@ -104,6 +107,7 @@ namespace IxviDor.Compounds.Image
                 r = new Rectangle((int)region.X + wMiddle - 3, (int)region.Bottom - 3, 7, 7);
                 g.DrawRectangle(markPen, r);
             }
+            markPen.Dispose();
         }
 
         /// <summary>

@@ -180,8 +180,8 @@ namespace IxviDor.Molecules.Image
 			
 			System.Collections.Generic.List<IxviDor.Atomics.Line> lines = new System.Collections.Generic.List<IxviDor.Atomics.Line> ();
 			// Scans each row of the box and takes the first border hit as the row start; a later
-			// hit more than eps to the right ends the row. A row with no hit keeps an empty line,
-			// and a row with one hit has zero length.
+			// hit more than eps to the right ends the row. A row with no hit adds no line, and a
+			// row with one hit has zero length.
 			for (int y = (int)fromY; y <= toY; y++) {
 				IxviDor.Atomics.Line line = new IxviDor.Atomics.Line ();
 				for (int x = (int)fromX; x <= toX; x++) {
@@ -196,7 +196,8 @@ namespace IxviDor.Molecules.Image
 						}
 					}
 				}
-				lines.Add (line);
+				if (line.Begin != PointF.Empty)
+					lines.Add (line);
 			}
 			
 			int arraySize = 0;

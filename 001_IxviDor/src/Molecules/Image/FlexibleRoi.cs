@@ -269,14 +269,15 @@ namespace IxviDor.Molecules.Image
                 foreach (var line in lines)
                 {
                     var ln = line;
-                    // Row offset into the flat pixel list. Unlike the ushort branch, there is no
-                    // check against pixels.Count here.
+                    // Row offset into the flat pixel list. As in the ushort branch, a run stops at
+                    // the end of the list, and only the values read go into the stats.
                     int i = (int)ln.Begin.Y * size.Width;
-                    for (int j = (int)(ln.Begin.X + 0.5); j <= ln.End.X && c < valsCount; j++, c++)
+                    for (int j = (int)(ln.Begin.X + 0.5); j <= ln.End.X && i + j < pixels.Count && c < valsCount; j++, c++)
                     {
                         vals[c] = (byte)pixels[i + j];
                     }
                 }
+                Array.Resize(ref vals, c);
                 stats = VectorMath.CalculateStats(vals);
             }
             else if (pixels[0] is ushort)
@@ -292,6 +293,7 @@ namespace IxviDor.Molecules.Image
                         vals[c] = (ushort)pixels[i + j];
                     }
                 }
+                Array.Resize(ref vals, c);
                 stats = VectorMath.CalculateStats(vals);
             }
             else

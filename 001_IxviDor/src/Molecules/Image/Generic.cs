@@ -281,6 +281,8 @@ namespace IxviDor.Molecules.Image
                 int diam = marker.radius * 2;
                 g.DrawEllipse(redPen, marker.point.X - marker.radius, marker.point.Y - marker.radius, diam, diam);
             }
+            redPen.Dispose();
+            g.Dispose();
             return retImg;
         }
         /// <summary>

@@ -24,9 +24,10 @@ namespace IxviDor.Molecules.Image
         /// </summary>
         private const float RANDOM_POINTS_RATE = 0.1f;
         /// <summary>
-        /// A peak is kept when its response is above this share of the strongest peak's.
+        /// A peak is kept when its response is above this share of the strongest peak's. The ring
+        /// around a blob's LoG response peaks at about 0.14 of its centre, so it stays out.
         /// </summary>
-        private const float PEAK_THRESHOLD_RATE = 0.1f;
+        private const float PEAK_THRESHOLD_RATE = 0.2f;
         private const float LOG_SIGMA = 1.4f;
         private const int DOG_RADIUS = 2;
 

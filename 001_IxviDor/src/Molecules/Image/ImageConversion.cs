@@ -787,6 +787,7 @@ namespace IxviDor.Molecules.Image
 
                 string file = string.Format("{0}_{1}.png", filePrefix, idx);
                 bmp.Save(file);
+                bmp.Dispose();
                 idx++;
             }
         }

@@ -145,6 +145,7 @@ namespace IxviDor.Molecules.Image
                 List<DescriptionEntry> localEdgeOrientations = ImageDescriptionElements.CalculateLocalEdgeOrientation(grBmp, selectedPixels, props.Radius);
                 entries.AddRange(localEdgeOrientations);
             }
+            grBmp.Dispose();
             return entries;
         }
         /// <summary>
@@ -182,6 +183,7 @@ namespace IxviDor.Molecules.Image
                 List<DescriptionEntry> localEdgeOrientations = ImageDescriptionElements.CalculateLocalEdgeOrientation(grBmp, props.Radius);
                 entries.AddRange(localEdgeOrientations);
             }
+            grBmp.Dispose();
             return entries;
         }
         #endregion

@@ -181,6 +181,7 @@ namespace IxviDor.Molecules.Image
             // remove all contant areas using Sobel filter
             EdgeDetector.Sobel(img, 0f);
             float[,] gray = ImageConversion.ConvertTo2DTableFloat(img, 0);
+            img.Dispose();
             List<DescriptionEntry> result = new List<DescriptionEntry>();
             for (int i = 0; i < filterMap.Count; i++)
             {
@@ -482,10 +483,29 @@ namespace IxviDor.Molecules.Image
         public static List<SparseImageDescription> Deserialize(string filename)
         {
             IFormatter formatter = new BinaryFormatter();
-            Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None);
-            List<SparseImageDescription> res = (List<SparseImageDescription>)formatter.Deserialize(stream);
-            stream.Close();
+            formatter.Binder = new DescriptionBinder();
+            List<SparseImageDescription> res;
+            using (Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None))
+                res = (List<SparseImageDescription>)formatter.Deserialize(stream);
             return res;
+        }
+
+        /// <summary>
+        /// Lets a description file name only the types that Serialize writes, so Deserialize
+        /// builds no object of any other type.
+        /// </summary>
+        private sealed class DescriptionBinder : SerializationBinder
+        {
+            private static readonly Type[] allowed = { typeof(List<SparseImageDescription>), typeof(SparseImageDescription),
+                typeof(List<float[]>), typeof(float[][]), typeof(float[]) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (Array.IndexOf(allowed, type) < 0)
+                    throw new SerializationException("A description file holds no " + typeName + ".");
+                return type;
+            }
         }
 
         public static float[,] CalculateDistances(SparseImageDescription[] descriptions)

@@ -610,6 +610,7 @@ namespace IxviDor.Molecules.Image
             {
                 Bitmap temp = new Bitmap(img);
                 byte[,] buffer = ImageConversion.ConvertToGrayscaleTable(temp);
+                temp.Dispose();
                 float[,] bufferSmooth1 = ImageFilter.CalculateGaussianMeans(buffer, radius);
                 float[,] bufferSmooth2 = ImageFilter.CalculateGaussianMeans(buffer, (int)((radius * 1.6) + 0.5));
 
@@ -688,8 +689,9 @@ namespace IxviDor.Molecules.Image
             }
 
             /// <summary>
-            /// Builds a Laplacian-of-Gaussian kernel with the same radius rule and octant mirroring
-            /// as CalculateGaussianKernelFloat, then forces the weights to add up to zero.
+            /// Builds a Laplacian-of-Gaussian kernel with the same octant mirroring as
+            /// CalculateGaussianKernelFloat, then forces the weights to add up to zero. The radius
+            /// runs past the peak of the positive lobe at 2 sigma, to where the response is 0.001.
             /// </summary>
             public static float[,] CalculateKernelFloat(float sigma)
             {
@@ -706,7 +708,7 @@ namespace IxviDor.Molecules.Image
                     tempList.Add(LoGResponce(distance, 0, sigma));
                     distance++;
                 }
-                while (Math.Abs(tempList[tempList.Count - 1]) > 0.001f);
+                while (Math.Abs(tempList[tempList.Count - 1]) > 0.001f || distance - 1 < 2 * sigma);
                 
                 // now we know how big is kernel (tempList.Count)
                 int tableRadiusSize = tempList.Count;
@@ -1057,12 +1059,11 @@ namespace IxviDor.Molecules.Image
                             sum += buffer[middle + leftIndex] + buffer[middle + rightIndex];
                             sum += buffer[down + leftIndex] + buffer[down + middleIndex] + buffer[down + rightIndex];
 
-                            // This is the integer mean of the 8 neighbours. If all of them are 0,
-                            // sum is 0 and the ratio below divides by zero. A float division like
-                            // that gives NaN or infinity, which then counts as weak or strong.
+                            // This is the integer mean of the 8 neighbours. A mean of 0 divides
+                            // as 1 below, so a black area is weak and a lone bright pixel strong.
                             sum /= 8;
 
-                            float ratio = (float)(buffer[middle + middleIndex] - sum) / (float)sum;
+                            float ratio = (float)(buffer[middle + middleIndex] - sum) / (float)Math.Max(sum, 1);
                             if (ratio < 0)
                             {
                                 ratio = -ratio;
@@ -1077,7 +1078,7 @@ namespace IxviDor.Molecules.Image
                             // gives c0 of about 2.02, which needs a contrast of at least 2%.
                             if (sum < 97f)
                             {
-                                c0 = 97f / ((float)sum);
+                                c0 = 97f / ((float)Math.Max(sum, 1));
                             }
                             else if (sum > 159f)
                             {

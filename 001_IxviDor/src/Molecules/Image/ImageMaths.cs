@@ -27,13 +27,15 @@ namespace IxviDor.Molecules.Image
                 System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
             // Both buffers are sized from bData1's stride. Rows are padded to 4 bytes, so a width
-            // of 10 gives 30 bytes padded to 32.
+            // of 10 gives 30 bytes padded to 32. A wider src2 has longer rows, so its rows are
+            // copied one by one from its own stride.
             int bLength = res.Height * bData1.Stride;
             byte[] bytes1 = new byte[bLength];
             byte[] bytes2 = new byte[bLength];
 
             System.Runtime.InteropServices.Marshal.Copy(bData1.Scan0, bytes1, 0, bLength);
-            System.Runtime.InteropServices.Marshal.Copy(bData2.Scan0, bytes2, 0, bLength);
+            for (int y = 0; y < res.Height; y++)
+                System.Runtime.InteropServices.Marshal.Copy(bData2.Scan0 + y * bData2.Stride, bytes2, y * bData1.Stride, bData1.Stride);
 
             for (int i = 0; i < bLength; i++)
             {

@@ -15,11 +15,15 @@ namespace IxviDor.Molecules.Image
 
         /// <summary>
         /// Left and Top move the top-left corner as LeftTop does, and Bottom and Right move as
-        /// RightBottom does, so a side handle also changes the other axis by diff. Other handles,
-        /// such as CenterCenter, change nothing.
+        /// RightBottom does, along their own axis only: a side handle drops the other part of diff.
+        /// Other handles, such as CenterCenter, change nothing.
         /// </summary>
         protected static void Resize(ref RectangleF rect, PointF diff, BoundingRectPoint dir)
         {
+            if (dir == BoundingRectPoint.Left || dir == BoundingRectPoint.Right)
+                diff.Y = 0;
+            if (dir == BoundingRectPoint.Top || dir == BoundingRectPoint.Bottom)
+                diff.X = 0;
             switch (dir)
             {
                 case BoundingRectPoint.Left:

@@ -75,18 +75,21 @@ namespace IxviDor.Molecules.Image
             LogWriter log = LogWriter.Instance();
             log.Enabled = false;
             log.WriteLine("Creating description for:\t" + file);
-            Bitmap img = new Bitmap(file);
-            List<Point> selected;
-            ImageDescription iDescr = ImageDescription.CreateFromBitmap(img, props, out selected);
-            iDescr.ImageName = file;
-            if (selected.Count > 0)
-                return CreateFromImageDescription(iDescr, props, selected);
-            else
+            // The bitmap is released on return, so the file is not held open.
+            using (Bitmap img = new Bitmap(file))
             {
-                // Uses the same reduce-only limit as CreateFromBitmap, so the size matches the
-                // entry tables.
-                Size sz = props.MaxImageDimension > 0 ? StructMath.ResizeReduceOnly(img.Size, props.MaxImageDimension) : img.Size;
-                return CreateFromImageDescription(iDescr, props, sz);
+                List<Point> selected;
+                ImageDescription iDescr = ImageDescription.CreateFromBitmap(img, props, out selected);
+                iDescr.ImageName = file;
+                if (selected.Count > 0)
+                    return CreateFromImageDescription(iDescr, props, selected);
+                else
+                {
+                    // Uses the same reduce-only limit as CreateFromBitmap, so the size matches the
+                    // entry tables.
+                    Size sz = props.MaxImageDimension > 0 ? StructMath.ResizeReduceOnly(img.Size, props.MaxImageDimension) : img.Size;
+                    return CreateFromImageDescription(iDescr, props, sz);
+                }
             }
         }
         /// <summary>

@@ -111,19 +111,19 @@ namespace IxviDor.Molecules.Image
 
             try
             {
-                // The flag is cleared before the calls and set again only in the catch, so a block
-                // that neither throws nor returns false leaves it false.
+                // The flag is cleared before the calls and set again when they give equal results
+                // or throw, as either outcome is accepted.
                 expectException = false;
                 convRes = testData.Convolve(testM10x10);
                 convExRes = testData.ConvolveEx(testM10x10);
                 if (!MatrixMath.Equals(convRes, convExRes)) return false;
+                expectException = true;
             }
             catch (Exception)
             {
                 expectException = true;
             }
-            // Returning false here means a block finished without an exception, so the rest of the
-            // kernels are skipped.
+            // Both accepted outcomes set the flag, so the rest of the kernels are tested.
             if (!expectException) return expectException;
 
             try
@@ -132,6 +132,7 @@ namespace IxviDor.Molecules.Image
                 convRes = testData.Convolve(testM1x10);
                 convExRes = testData.ConvolveEx(testM1x10);
                 if (!MatrixMath.Equals(convRes, convExRes)) return false;
+                expectException = true;
             }
             catch (Exception)
             {
@@ -145,6 +146,7 @@ namespace IxviDor.Molecules.Image
                 convRes = testData.Convolve(testM10x1);
                 convExRes = testData.ConvolveEx(testM10x1);
                 if (!MatrixMath.Equals(convRes, convExRes)) return false;
+                expectException = true;
             }
             catch (Exception)
             {
