@@ -191,7 +191,8 @@ namespace IxviDor.Molecules.MachineLearning
         int signIndex = Recognize(TestData[i].Data);
         float[] respVec = MatrixMath.GetRow(TestData[i].Response, 0);
 
-        int trueSignIndex = VectorMath.FirstIndexOf(respVec, 1);
+        // Recognize returns a class id, so the true output position is translated the same way.
+        int trueSignIndex = classIndex[VectorMath.FirstIndexOf(respVec, 1)];
 
         if(signIndex != trueSignIndex)
           errCount++;

@@ -109,9 +109,9 @@ namespace IxviDor.Molecules.MachineLearning
 		public override void Load(string filename)
 		{
 			IFormatter formatter = new BinaryFormatter();
-			Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None);
-			KnnLooClassifier ret = (KnnLooClassifier)formatter.Deserialize(stream);
-			stream.Close();
+			KnnLooClassifier ret;
+			using (Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None))
+				ret = (KnnLooClassifier)formatter.Deserialize(stream);
 			this.kValue = ret.kValue;
 			this.tData = new List<TrainingSample>();
 			if(ret.tData != null)

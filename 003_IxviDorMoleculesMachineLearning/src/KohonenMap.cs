@@ -362,9 +362,9 @@ namespace IxviDor.Molecules.MachineLearning
 		public static KohonenMap Load(string filename)
 		{
 			IFormatter formatter = new BinaryFormatter();
-			Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None);
-			KohonenMap ret = (KohonenMap)formatter.Deserialize(stream);
-			stream.Close();
+			KohonenMap ret;
+			using (Stream stream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.None))
+				ret = (KohonenMap)formatter.Deserialize(stream);
 			return ret;
 		}
 		#endregion

@@ -285,81 +285,85 @@ public class MachineLearningElements
         CultureInfo enUS = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
         System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
-        using (StreamReader sr = new StreamReader(filename))
+        try
         {
-            String line;
-            // parse header here:
-            line = sr.ReadLine();
-            // Header lines are read as "name=value" and only the text after the first '=' is
-            // parsed; line order is fixed.
-            int p = line.IndexOf('=') + 1;
-            // The first two header values are summed into the input count and the next two into
-            // the output count.
-            inputs += Int32.Parse(line.Substring(p));
-            line = sr.ReadLine();
-            p = line.IndexOf('=') + 1;
-            inputs += Int32.Parse(line.Substring(p));
-            line = sr.ReadLine();
-            p = line.IndexOf('=') + 1;
-            outputs += Int32.Parse(line.Substring(p));
-            line = sr.ReadLine();
-            p = line.IndexOf('=') + 1;
-            outputs += Int32.Parse(line.Substring(p));
+            using (StreamReader sr = new StreamReader(filename))
+            {
+                String line;
+                // parse header here:
+                line = sr.ReadLine();
+                // Header lines are read as "name=value" and only the text after the first '=' is
+                // parsed; line order is fixed.
+                int p = line.IndexOf('=') + 1;
+                // The first two header values are summed into the input count and the next two into
+                // the output count.
+                inputs += Int32.Parse(line.Substring(p));
+                line = sr.ReadLine();
+                p = line.IndexOf('=') + 1;
+                inputs += Int32.Parse(line.Substring(p));
+                line = sr.ReadLine();
+                p = line.IndexOf('=') + 1;
+                outputs += Int32.Parse(line.Substring(p));
+                line = sr.ReadLine();
+                p = line.IndexOf('=') + 1;
+                outputs += Int32.Parse(line.Substring(p));
             
-            // The next three header values give the number of train, validation and test rows,
-            // read in that order.
-            line = sr.ReadLine();
-            p = line.IndexOf('=') + 1;
-            int train = Int32.Parse(line.Substring(p));
-            line = sr.ReadLine();
-            p = line.IndexOf('=') + 1;
-            int valid = Int32.Parse(line.Substring(p));
-            line = sr.ReadLine();
-            p = line.IndexOf('=') + 1;
-            int test = Int32.Parse(line.Substring(p));
-
-            trainData = new List<IxviDor.Atomics.TrainingSample>();
-
-            int cnt = train;
-
-            // Splitting on several delimiters can leave empty tokens between repeated spaces;
-            // CreateFromStringsArray receives them as is.
-            char[] delimiters = new char[] { ' ', '\t', '\n' };
-            for (int i = 0; i < cnt; i++)
-            {
+                // The next three header values give the number of train, validation and test rows,
+                // read in that order.
                 line = sr.ReadLine();
-
-                string[] arr = line.Split(delimiters);
-                float[] arrf = IxviDor.Atomics.VectorMath.CreateFromStringsArray(arr); 
-                trainData.Add(MachineLearningElements.CreateTrainingSample(arrf, inputs, outputs));
-            }
-
-            validData = new List<IxviDor.Atomics.TrainingSample>();
-            cnt = valid;
-            for (int i = 0; i < cnt; i++)
-            {
+                p = line.IndexOf('=') + 1;
+                int train = Int32.Parse(line.Substring(p));
                 line = sr.ReadLine();
-
-                string[] arr = line.Split(delimiters);
-                float[] arrf = IxviDor.Atomics.VectorMath.CreateFromStringsArray(arr);
-                validData.Add(MachineLearningElements.CreateTrainingSample(arrf, inputs, outputs));
-            }
-
-            testData = new List<IxviDor.Atomics.TrainingSample>();
-            cnt = test;
-            for (int i = 0; i < cnt; i++)
-            {
+                p = line.IndexOf('=') + 1;
+                int valid = Int32.Parse(line.Substring(p));
                 line = sr.ReadLine();
+                p = line.IndexOf('=') + 1;
+                int test = Int32.Parse(line.Substring(p));
 
-                string[] arr = line.Split(delimiters);
-                float[] arrf = IxviDor.Atomics.VectorMath.CreateFromStringsArray(arr);
-                testData.Add(MachineLearningElements.CreateTrainingSample(arrf, inputs, outputs));
-            }
+                trainData = new List<IxviDor.Atomics.TrainingSample>();
+
+                int cnt = train;
+
+                // Splitting on several delimiters can leave empty tokens between repeated spaces;
+                // CreateFromStringsArray receives them as is.
+                char[] delimiters = new char[] { ' ', '\t', '\n' };
+                for (int i = 0; i < cnt; i++)
+                {
+                    line = sr.ReadLine();
+
+                    string[] arr = line.Split(delimiters);
+                    float[] arrf = IxviDor.Atomics.VectorMath.CreateFromStringsArray(arr); 
+                    trainData.Add(MachineLearningElements.CreateTrainingSample(arrf, inputs, outputs));
                 }
 
-        // Runs only if loading succeeds; an exception above leaves the invariant culture on this
-        // thread.
-        System.Threading.Thread.CurrentThread.CurrentCulture = enUS;
+                validData = new List<IxviDor.Atomics.TrainingSample>();
+                cnt = valid;
+                for (int i = 0; i < cnt; i++)
+                {
+                    line = sr.ReadLine();
+
+                    string[] arr = line.Split(delimiters);
+                    float[] arrf = IxviDor.Atomics.VectorMath.CreateFromStringsArray(arr);
+                    validData.Add(MachineLearningElements.CreateTrainingSample(arrf, inputs, outputs));
+                }
+
+                testData = new List<IxviDor.Atomics.TrainingSample>();
+                cnt = test;
+                for (int i = 0; i < cnt; i++)
+                {
+                    line = sr.ReadLine();
+
+                    string[] arr = line.Split(delimiters);
+                    float[] arrf = IxviDor.Atomics.VectorMath.CreateFromStringsArray(arr);
+                    testData.Add(MachineLearningElements.CreateTrainingSample(arrf, inputs, outputs));
+                }
+            }
+        }
+        finally
+        {
+            // The saved culture comes back whether loading succeeds or throws.
+            System.Threading.Thread.CurrentThread.CurrentCulture = enUS;
+        }
     }
 
     /// <summary>
