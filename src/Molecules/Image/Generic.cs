@@ -32,12 +32,11 @@ namespace IxviDor.Molecules.Image
         /// </summary>
         public static byte ValidateIntensityValue(int value)
         {
-            int res_value = value;
-            if (res_value < 0)
-                res_value = 0;
-            else if (res_value > 255)
-                res_value = 255;
-            return (byte)res_value;
+            if (value < 0)
+                value = 0;
+            else if (value > 255)
+                value = 255;
+            return (byte)value;
         }
         #region Convolution
         /// <summary>
@@ -68,15 +67,13 @@ namespace IxviDor.Molecules.Image
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
                 {
-                    // rowminus..rowplus bound the column index n, and colminus..colplus bound the
-                    // row index m.
-                    int rowminus = Math.Max(j - kernelRadius, 0);
-                    int rowplus = Math.Min(j + kernelRadius, cols - 1);
-                    int colminus = Math.Max(i - kernelRadius, 0);
-                    int colplus = Math.Min(i + kernelRadius, rows - 1);
+                    int colminus = Math.Max(j - kernelRadius, 0);
+                    int colplus = Math.Min(j + kernelRadius, cols - 1);
+                    int rowminus = Math.Max(i - kernelRadius, 0);
+                    int rowplus = Math.Min(i + kernelRadius, rows - 1);
                     prod = 0;
-                    for (int m = colminus; m <= colplus; m++)
-                        for (int n = rowminus; n <= rowplus; n++)
+                    for (int m = rowminus; m <= rowplus; m++)
+                        for (int n = colminus; n <= colplus; n++)
                         {
                             kernelWind = n - j + kernelRadius;
                             int kernelWindD = m - i + kernelRadius;
@@ -112,13 +109,13 @@ namespace IxviDor.Molecules.Image
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
                 {
-                    int rowminus = Math.Max(j - kernelRadius, 0);
-                    int rowplus = Math.Min(j + kernelRadius, cols - 1);
-                    int colminus = Math.Max(i - kernelRadius, 0);
-                    int colplus = Math.Min(i + kernelRadius, rows - 1);
+                    int colminus = Math.Max(j - kernelRadius, 0);
+                    int colplus = Math.Min(j + kernelRadius, cols - 1);
+                    int rowminus = Math.Max(i - kernelRadius, 0);
+                    int rowplus = Math.Min(i + kernelRadius, rows - 1);
                     prod = 0f;
-                    for (int m = colminus; m <= colplus; m++)
-                        for (int n = rowminus; n <= rowplus; n++)
+                    for (int m = rowminus; m <= rowplus; m++)
+                        for (int n = colminus; n <= colplus; n++)
                         {
                             kernelWind = n - j + kernelRadius;
                             int kernelWindD = m - i + kernelRadius;
@@ -141,31 +138,31 @@ namespace IxviDor.Molecules.Image
             int kernelSizeCheck = kernel.GetLength(1);
             if (kernelSize != kernelSizeCheck) throw new Exception("[Generic :: Convolve] exception: Can't convolve with a non-square kernel.");
             int kernelRadius = kernel.GetLength(0) / 2;
-            int tableRoftN = table.GetLength(0);
-            int tableRoftM = table.GetLength(1);
+            int rows = table.GetLength(0);
+            int cols = table.GetLength(1);
 
             float[,] tableBorders = IxviDor.Atomics.MatrixMath.CreateBorders(table, kernelRadius, kernelRadius);
-            float[,] res = new float[tableRoftN, tableRoftM];
+            float[,] res = new float[rows, cols];
 
             // m and n index the padded table, and output positions are shifted back by
             // kernelRadius. With radius 1 and a 5x5 table, m runs 1..5.
-            for (int m = kernelRadius; m < tableRoftN + kernelRadius; m++)
-                for (int n = kernelRadius; n < tableRoftM + kernelRadius; n++)
+            for (int m = kernelRadius; m < rows + kernelRadius; m++)
+                for (int n = kernelRadius; n < cols + kernelRadius; n++)
                 {
-                    int rowLeft = n - kernelRadius;
-                    int rowRight = n + kernelRadius;
-                    int colTop = m - kernelRadius;
-                    int colBottom = m + kernelRadius;
+                    int colLeft = n - kernelRadius;
+                    int colRight = n + kernelRadius;
+                    int rowTop = m - kernelRadius;
+                    int rowBottom = m + kernelRadius;
 
                     float sum = 0f;
-                    for (int i = colTop; i <= colBottom; i++)
+                    for (int i = rowTop; i <= rowBottom; i++)
                     {
                         int iP = 0;
-                        for (int j = rowLeft; j <= rowRight; j++, iP++)
+                        for (int j = colLeft; j <= colRight; j++, iP++)
                         {
-                            // i - colTop and iP both run 0..side-1, walking the kernel in step
+                            // i - rowTop and iP both run 0..side-1, walking the kernel in step
                             // with the window.
-                            sum += tableBorders[i, j] * kernel[i - colTop, iP];
+                            sum += tableBorders[i, j] * kernel[i - rowTop, iP];
                         }
                     }
                     res[m - kernelRadius, n - kernelRadius] = ValidateIntensityValue((int)sum);
@@ -204,13 +201,13 @@ namespace IxviDor.Molecules.Image
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
                 {
-                    int rowminus = Math.Max(j - kernelRadius, 0);
-                    int rowplus = Math.Min(j + kernelRadius, cols - 1);
-                    int colminus = Math.Max(i - kernelRadius, 0);
-                    int colplus = Math.Min(i + kernelRadius, rows - 1);
+                    int colminus = Math.Max(j - kernelRadius, 0);
+                    int colplus = Math.Min(j + kernelRadius, cols - 1);
+                    int rowminus = Math.Max(i - kernelRadius, 0);
+                    int rowplus = Math.Min(i + kernelRadius, rows - 1);
                     prod = 0f;
-                    for (int m = colminus; m <= colplus; m++)
-                        for (int n = rowminus; n <= rowplus; n++)
+                    for (int m = rowminus; m <= rowplus; m++)
+                        for (int n = colminus; n <= colplus; n++)
                         {
                             kernelWind = n - j + kernelRadius;
                             int kernelWindD = m - i + kernelRadius;
@@ -244,13 +241,13 @@ namespace IxviDor.Molecules.Image
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)
                 {
-                    int rowminus = Math.Max(j - kernelRadius, 0);
-                    int rowplus = Math.Min(j + kernelRadius, cols - 1);
-                    int colminus = Math.Max(i - kernelRadius, 0);
-                    int colplus = Math.Min(i + kernelRadius, rows - 1);
+                    int colminus = Math.Max(j - kernelRadius, 0);
+                    int colplus = Math.Min(j + kernelRadius, cols - 1);
+                    int rowminus = Math.Max(i - kernelRadius, 0);
+                    int rowplus = Math.Min(i + kernelRadius, rows - 1);
                     prod = 0f;
-                    for (int m = colminus; m <= colplus; m++)
-                        for (int n = rowminus; n <= rowplus; n++)
+                    for (int m = rowminus; m <= rowplus; m++)
+                        for (int n = colminus; n <= colplus; n++)
                         {
                             kernelWind = n - j + kernelRadius;
                             int kernelWindD = m - i + kernelRadius;
@@ -273,15 +270,15 @@ namespace IxviDor.Molecules.Image
             // Drawing happens on a copy, so the caller's bitmap is left as it was.
             Bitmap retImg = new Bitmap(img);
             Graphics g = System.Drawing.Graphics.FromImage(retImg);
-            Pen redPen = new Pen(Color.Green, 1);
+            Pen greenPen = new Pen(Color.Green, 1);
             foreach (CircleMarker marker in markers)
             {
                 // DrawEllipse takes a bounding box, so the box starts one radius before marker.point
                 // and the circle is centred on it.
                 int diam = marker.radius * 2;
-                g.DrawEllipse(redPen, marker.point.X - marker.radius, marker.point.Y - marker.radius, diam, diam);
+                g.DrawEllipse(greenPen, marker.point.X - marker.radius, marker.point.Y - marker.radius, diam, diam);
             }
-            redPen.Dispose();
+            greenPen.Dispose();
             g.Dispose();
             return retImg;
         }

@@ -36,7 +36,7 @@ namespace IxviDor.Molecules.Image
                     byte[] data = new byte[len];
                     Marshal.Copy(bitmapData.Scan0, data, 0, len);
 
-                    int len2;
+                    int gray;
                     int width = image.Width;
 
                     // i is advanced only by the inner loop and the padding skip, so each pass of
@@ -48,13 +48,13 @@ namespace IxviDor.Molecules.Image
                             // The weights add up to 1.0, so the result stays within 0..255. A
                             // white pixel (255,255,255) gives about 255. The first byte is blue,
                             // so it takes the smallest weight.
-                            len2 = (int)((float)data[i] * 0.072169f
-                            + (float)data[i + 1] * 0.715160f
-                            + (float)data[i + 2] * 0.212671f);
+                            gray = (int)(data[i] * Const.GRAYSCALE_B_COEFF
+                            + data[i + 1] * Const.GRAYSCALE_G_COEFF
+                            + data[i + 2] * Const.GRAYSCALE_R_COEFF);
 
                             // All three channels are set to the same grey value, which makes the
                             // pixel neutral grey in place.
-                            data[i + 2] = data[i + 1] = data[i] = (byte)len2;
+                            data[i + 2] = data[i + 1] = data[i] = (byte)gray;
                         }
 
                         i += padding;
@@ -106,9 +106,9 @@ namespace IxviDor.Molecules.Image
                     {
                         // Uses the same weights as ConvertToGrayscale. The cast to byte drops the
                         // fraction.
-                        byte grayTone = (byte)((float)data[idat] * 0.072169f
-                            + (float)data[idat + 1] * 0.715160f
-                            + (float)data[idat + 2] * 0.212671f);
+                        byte grayTone = (byte)(data[idat] * Const.GRAYSCALE_B_COEFF
+                            + data[idat + 1] * Const.GRAYSCALE_G_COEFF
+                            + data[idat + 2] * Const.GRAYSCALE_R_COEFF);
 
                         ret[i, j] = grayTone;
                         idat += 3;
@@ -156,9 +156,9 @@ namespace IxviDor.Molecules.Image
 
                     for (int j = 0; j < Width; j++)
                     {
-                        float grayTone = (float)data[idat] * 0.072169f
-                            + (float)data[idat + 1] * 0.715160f
-                            + (float)data[idat + 2] * 0.212671f;
+                        float grayTone = data[idat] * Const.GRAYSCALE_B_COEFF
+                            + data[idat + 1] * Const.GRAYSCALE_G_COEFF
+                            + data[idat + 2] * Const.GRAYSCALE_R_COEFF;
 
                         ret[i, j] = grayTone;
                         idat += 3;
@@ -256,9 +256,9 @@ namespace IxviDor.Molecules.Image
 
                 for (int j = 0; j < imageWidth; j++, idat += 3)
                 {
-                    int R = data[idat];
+                    int B = data[idat];
                     int G = data[idat + 1];
-                    int B = data[idat + 2];
+                    int R = data[idat + 2];
 
 
                     max = R > G ? R : G;
@@ -279,30 +279,30 @@ namespace IxviDor.Molecules.Image
                     }
                     else
                     {
-                        int _hue = 0;
+                        int hue = 0;
 
 
                         // This is degrees per unit of channel difference. For example, max 200 and
                         // min 100 give 0.6.
-                        float _dif = (float)60 / (max - min);
+                        float dif = 60f / (max - min);
 
-                        if (max == B)
+                        if (max == R)
                         {
                             // Adding 360 before the modulo keeps a negative difference inside
                             // 0..360.
-                            _hue = (int)(((G - R) * _dif + 360.0) % 360.0);
+                            hue = (int)(((G - B) * dif + 360.0) % 360.0);
                         }
                         else if (max == G)
                         {
-                            _hue = (int)(((R - B) * _dif + 120.0) % 360.0);
+                            hue = (int)(((B - R) * dif + 120.0) % 360.0);
                         }
                         else
                         {
-                            _hue = (int)(((B - G) * _dif + 240.0) % 360.0);
+                            hue = (int)(((R - G) * dif + 240.0) % 360.0);
                         }
 
                         // Scales degrees to a byte. For example, 180 degrees becomes 127.
-                        data[idat + 2] = data[idat + 1] = data[idat] = (byte)(_hue * (255.0f / 360.0f));
+                        data[idat + 2] = data[idat + 1] = data[idat] = (byte)(hue * (255.0f / 360.0f));
                     }
                 }
 
@@ -321,7 +321,7 @@ namespace IxviDor.Molecules.Image
 
             int Height = image.Height;
             int Width = image.Width;
-            byte[,] grayscaleTable = new byte[Height, Width];
+            byte[,] hueTable = new byte[Height, Width];
 
             Rectangle rect = new Rectangle(0, 0, image.Size.Width, image.Size.Height);
             BitmapData bitmapData = image.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
@@ -343,9 +343,9 @@ namespace IxviDor.Molecules.Image
 
                 for (int j = 0; j < Width; j++, idat += 3)
                 {
-                    int R = data[idat];
+                    int B = data[idat];
                     int G = data[idat + 1];
-                    int B = data[idat + 2];
+                    int R = data[idat + 2];
 
 
                     max = R > G ? R : G;
@@ -362,29 +362,29 @@ namespace IxviDor.Molecules.Image
                     // avoided.
                     if (max == min)
                     {
-                        grayscaleTable[k, j] = 0;
+                        hueTable[k, j] = 0;
                     }
                     else
                     {
-                        int _hue = 0;
+                        int hue = 0;
 
-                        // function _dif = 60 / (max-min)
-                        float _dif = (float)60 / (max - min);
+                        // function dif = 60 / (max-min)
+                        float dif = 60f / (max - min);
 
-                        if(max == B)
+                        if(max == R)
                         {
-                            _hue = (int)(((G - R) * _dif + 360.0) % 360.0);
+                            hue = (int)(((G - B) * dif + 360.0) % 360.0);
                         }
                         else if(max == G)
                         {
-                            _hue = (int)(((R - B) * _dif + 120.0) % 360.0);
+                            hue = (int)(((B - R) * dif + 120.0) % 360.0);
                         }
                         else
                         {
-                            _hue = (int)(((B - G) * _dif + 240.0) % 360.0);
+                            hue = (int)(((R - G) * dif + 240.0) % 360.0);
                         }
 
-                        grayscaleTable[k,j] = (byte)(_hue * (255.0f / 360.0f));
+                        hueTable[k,j] = (byte)(hue * (255.0f / 360.0f));
                     }
                 }
 
@@ -392,7 +392,7 @@ namespace IxviDor.Molecules.Image
             }
 
             image.UnlockBits(bitmapData);
-            return grayscaleTable;
+            return hueTable;
         }
 
 
@@ -433,9 +433,9 @@ namespace IxviDor.Molecules.Image
             
                 for (int j = 0; j < imageWidth; j++, idat += 3)
                 {
-                    int R = data[idat];
+                    int B = data[idat];
                     int G = data[idat + 1];
-                    int B = data[idat + 2];
+                    int R = data[idat + 2];
 
 
                     max = R > G ? R : G;
@@ -451,9 +451,9 @@ namespace IxviDor.Molecules.Image
 
                     // A pure black pixel has max 0 and is given 0 to avoid a division by zero. For
                     // example, max 200 and min 50 give 255 * 150 / 200 = 191.
-                    byte sat = max != 0 ? (byte)(((float)(255 * (max - min)) / (float)max)) : (byte)0;
+                    byte sat = max != 0 ? (byte)(((float)(255 * (max - min)) / max)) : (byte)0;
 
-                    data[idat + 2] = data[idat + 1] = data[idat] = (byte)sat;
+                    data[idat + 2] = data[idat + 1] = data[idat] = sat;
                 }
 
                 idat += padding;
@@ -476,7 +476,7 @@ namespace IxviDor.Molecules.Image
             int imageHeight = image.Height;
             int imageWidth = image.Width;
 
-            byte[,] grayscaleTable = new byte[imageHeight, imageWidth];
+            byte[,] saturationTable = new byte[imageHeight, imageWidth];
 
             Rectangle rect = new Rectangle(0, 0, image.Size.Width, image.Size.Height);
             BitmapData bitmapData = image.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
@@ -499,9 +499,9 @@ namespace IxviDor.Molecules.Image
 
                 for (int j = 0; j < imageWidth; j++)
                 {
-                    int R = data[idat];
+                    int B = data[idat];
                     int G = data[idat + 1];
-                    int B = data[idat + 2];
+                    int R = data[idat + 2];
 
 
                     max = R > G ? R : G;
@@ -515,9 +515,9 @@ namespace IxviDor.Molecules.Image
                         min = B;
 
 
-                    byte sat = max != 0 ? (byte)(((float)(255 * (max - min)) / (float)max)) : (byte)0;
+                    byte sat = max != 0 ? (byte)(((float)(255 * (max - min)) / max)) : (byte)0;
 
-                    grayscaleTable[k,j] = sat;
+                    saturationTable[k,j] = sat;
                     idat += 3;
                 }
 
@@ -526,7 +526,7 @@ namespace IxviDor.Molecules.Image
 
 
             image.UnlockBits(bitmapData);
-            return grayscaleTable;
+            return saturationTable;
 
         }
 
@@ -561,7 +561,7 @@ namespace IxviDor.Molecules.Image
                 for (int col = 0; col < bitmapData.Width; col++, k += 3)
                 {
                     max = Math.Max(data[k], data[k + 1]);
-                    max = Math.Max(max, (int)data[k + 2]);
+                    max = Math.Max(max, data[k + 2]);
 
                     data[k + 2] = data[k + 1] = data[k] = (byte)max;
                 }
@@ -594,8 +594,8 @@ namespace IxviDor.Molecules.Image
             // copy image bytes into array
             Marshal.Copy(bitmapData.Scan0, data, 0, len);
 
-            int chan = bitmapData.Stride;
-            int pad = chan - Width * 3;
+            int stride = bitmapData.Stride;
+            int pad = stride - Width * 3;
             // ch starts at the chosen channel byte of the first pixel. Adding pad after each row
             // keeps it on that channel in the next row.
             int ch = channel;
@@ -637,15 +637,14 @@ namespace IxviDor.Molecules.Image
             // copy image bytes into array
             Marshal.Copy(bitmapData.Scan0, data, 0, len);
 
-            int chan = bitmapData.Stride;
-            int pad = chan - Width * 3;
+            int stride = bitmapData.Stride;
             int ch = channel;
 
             for (int i = 0; i < Height; i++)
             {
                 // The row start is taken from Stride on every row, so padding never builds up in
                 // the index.
-                ch = i * chan + channel;
+                ch = i * stride + channel;
 
                 for (int j = 0; j < Width; j++)
                 {
@@ -805,10 +804,10 @@ namespace IxviDor.Molecules.Image
             {
                 // The factor comes from the longer side. For example, 4000x3000 with maxSide 1000
                 // gives 4, so the output is 1000x750.
-                float resize = src.Size.Width > src.Size.Height ? ((float)src.Size.Width / (float)maxSide) : ((float)src.Size.Height / (float)maxSide);
+                float resize = src.Size.Width > src.Size.Height ? ((float)src.Size.Width / maxSide) : ((float)src.Size.Height / maxSide);
 
-                int width = (int)((float)src.Size.Width / resize);
-                int height = (int)((float)src.Size.Height / resize);
+                int width = (int)(src.Size.Width / resize);
+                int height = (int)(src.Size.Height / resize);
 
                 outb = new Bitmap(src, width, height);
             }

@@ -21,7 +21,7 @@ namespace IxviDor.Molecules.Image
     public class ImageDescriptionElements
     {
         /// <summary>
-        /// Stong identifiers used to avoid potential mistakes
+        /// Strong identifiers used to avoid potential mistakes
         /// </summary>
         public static string LOCAL_MEAN_COLOR = "LocalMeanColor";
         public static string LOCAL_MEAN_RED = "LocalMeanRed";
@@ -208,7 +208,7 @@ namespace IxviDor.Molecules.Image
                     }
                     else
                     {
-                        resultTable[i, j] = (float)entries[j].Value;
+                        resultTable[i, j] = entries[j].Value;
                     }
                 }
             }
@@ -232,7 +232,7 @@ namespace IxviDor.Molecules.Image
                         }
                         else
                         {
-                            resultTable[index, k] = (float)entries[k].Value;
+                            resultTable[index, k] = entries[k].Value;
                         }
                     }
                 }

@@ -20,13 +20,13 @@ namespace IxviDor.Molecules.Image
         {
             Bitmap result = new Bitmap(image);
             
-            float[,] RedChannel = ImageConversion.ConvertTo2DTableFloat(image, 0);
+            float[,] BlueChannel = ImageConversion.ConvertTo2DTableFloat(image, 0);
             float[,] GreenChannel = ImageConversion.ConvertTo2DTableFloat(image, 1);
-            float[,] BlueChannel = ImageConversion.ConvertTo2DTableFloat(image, 2);
+            float[,] RedChannel = ImageConversion.ConvertTo2DTableFloat(image, 2);
 
-            float[,] NewRedChannel = CalculateGaussianMeans(RedChannel, sigma);
-            float[,] NewGreenChannel = CalculateGaussianMeans(GreenChannel, sigma);
             float[,] NewBlueChannel = CalculateGaussianMeans(BlueChannel, sigma);
+            float[,] NewGreenChannel = CalculateGaussianMeans(GreenChannel, sigma);
+            float[,] NewRedChannel = CalculateGaussianMeans(RedChannel, sigma);
 
             Rectangle rect = new Rectangle(0, 0, result.Size.Width, result.Size.Height);
             BitmapData imageData = result.LockBits(rect, ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
@@ -42,26 +42,24 @@ namespace IxviDor.Molecules.Image
             // get skipped. For example, width 5 gives 15 data bytes and a stride of 16, so the
             // offset is 1.
             int offsetResult = imageData.Stride - widthResult * 3;
-            int posiitonResult = 0;
+            int positionResult = 0;
 
             for (int i = 0; i < heightResult; i++)
             {
-                for (int j = 0; j < widthResult; j++, posiitonResult += 3)
+                for (int j = 0; j < widthResult; j++, positionResult += 3)
                 {
                     // The value is truncated to int before being limited to 0..255 by
                     // ValidateIntensityValue.
-                    byte valueRed = Generic.ValidateIntensityValue((int)NewRedChannel[i, j]);
-                    byte valueGreen = Generic.ValidateIntensityValue((int)NewGreenChannel[i, j]);
                     byte valueBlue = Generic.ValidateIntensityValue((int)NewBlueChannel[i, j]);
+                    byte valueGreen = Generic.ValidateIntensityValue((int)NewGreenChannel[i, j]);
+                    byte valueRed = Generic.ValidateIntensityValue((int)NewRedChannel[i, j]);
                     
-                    // Channel 0 is written to the first byte of each pixel triple. In a 24bpp GDI+
-                    // buffer that byte is blue, so the order matches ConvertTo2DTableFloat only
-                    // when that method uses the same byte indexing.
-                    allBytes[posiitonResult] = valueRed;
-                    allBytes[posiitonResult + 1] = valueGreen;
-                    allBytes[posiitonResult + 2] = valueBlue;
+                    // Each channel goes back to the byte it was read from: blue, green, red.
+                    allBytes[positionResult] = valueBlue;
+                    allBytes[positionResult + 1] = valueGreen;
+                    allBytes[positionResult + 2] = valueRed;
                 }
-                posiitonResult += offsetResult;
+                positionResult += offsetResult;
             }
 
             System.Runtime.InteropServices.Marshal.Copy(allBytes, 0, imageData.Scan0, bytes);
@@ -96,7 +94,7 @@ namespace IxviDor.Molecules.Image
             {
                 for (int j = 0; j < width; j++)
                 {
-                    floatTable[i, j] = (float)table[i, j];
+                    floatTable[i, j] = table[i, j];
                 }
             }
 
@@ -123,7 +121,7 @@ namespace IxviDor.Molecules.Image
             // the kernel reaches out exactly one sigma.
             NormalDistribution dist = new NormalDistribution(0, radius);
 
-            // generating distriibution array with distribution coefficients
+            // generating distribution array with distribution coefficients
             float[] data = new float[radius + 1];
             float sum = 0.0f;
 
@@ -388,7 +386,7 @@ namespace IxviDor.Molecules.Image
 
             float[,] kernel = new float[tableSize, tableSize];
 
-            kernel[tableRadiusSize, tableRadiusSize] = (float)dist.ProbabilityDensity((float)0);
+            kernel[tableRadiusSize, tableRadiusSize] = (float)dist.ProbabilityDensity(0);
 
             // second calculate kernel values
             int j;
@@ -626,7 +624,7 @@ namespace IxviDor.Molecules.Image
                         residue[i, j] = Generic.ValidateIntensityValue(val);
                     }
                 }
-                return (residue);
+                return residue;
             }
         }
 
@@ -650,7 +648,7 @@ namespace IxviDor.Molecules.Image
                 
                 byte[,] inputTable = ImageConversion.ConvertToGrayscaleTable(img);
                 
-                byte[,] result = IxviDor.Molecules.Image.Generic.Convolve(inputTable, kernel);
+                byte[,] result = Generic.Convolve(inputTable, kernel);
                 
                 return result;
             }
@@ -667,7 +665,7 @@ namespace IxviDor.Molecules.Image
                 byte[,] inputTable = ImageConversion.ConvertToGrayscaleTable(img);
 
                 // The offset of 128 is passed so that negative responses are not clipped at 0.
-                byte[,] result = IxviDor.Molecules.Image.Generic.ConvolveOffset(inputTable, kernel, (byte)128);
+                byte[,] result = Generic.ConvolveOffset(inputTable, kernel, 128);
                 
                 return result;
             }
@@ -683,7 +681,7 @@ namespace IxviDor.Molecules.Image
 
                 float[,] inputTable = ImageConversion.ConvertToGrayscaleTableFloat(img);
 
-                float[,] result = IxviDor.Molecules.Image.Generic.ConvolveOffset(inputTable, kernel, (byte)offset);
+                float[,] result = Generic.ConvolveOffset(inputTable, kernel, offset);
                 
                 return result;
             }
@@ -744,7 +742,7 @@ namespace IxviDor.Molecules.Image
                     kernel[tableRadiusSize, tableSize - x - 1] = retVal2;
                 }
 
-                float sum = IxviDor.Atomics.MatrixMath.Sum(kernel);
+                float sum = MatrixMath.Sum(kernel);
                 // Subtracting the total from the centre makes the kernel sum to 0, so a flat area
                 // gives no response even though the kernel is cut off at the edges.
                 kernel[tableRadiusSize, tableRadiusSize] -= sum; 
@@ -1028,10 +1026,10 @@ namespace IxviDor.Molecules.Image
 
                     byte[] result = new byte[bytes];
 
-                    int[] edgeFreq = new int[256];
+                    int[] edgeFreq = new int[Const.GRAYLEVELS_COUNT];
                     int weak = 0, medium = 0, strong = 0;
 
-                    edgeInfo.EdgeFreq = new int[256];
+                    edgeInfo.EdgeFreq = new int[Const.GRAYLEVELS_COUNT];
                     edgeInfo.WeakEdgeCount = edgeInfo.MediumEdgeCount = edgeInfo.StrongEdgeCount = 0;
                     
                     int offset = data.Stride - width * 3;
@@ -1063,7 +1061,7 @@ namespace IxviDor.Molecules.Image
                             // as 1 below, so a black area is weak and a lone bright pixel strong.
                             sum /= 8;
 
-                            float ratio = (float)(buffer[middle + middleIndex] - sum) / (float)Math.Max(sum, 1);
+                            float ratio = (float)(buffer[middle + middleIndex] - sum) / Math.Max(sum, 1);
                             if (ratio < 0)
                             {
                                 ratio = -ratio;
@@ -1078,11 +1076,11 @@ namespace IxviDor.Molecules.Image
                             // gives c0 of about 2.02, which needs a contrast of at least 2%.
                             if (sum < 97f)
                             {
-                                c0 = 97f / ((float)Math.Max(sum, 1));
+                                c0 = 97f / Math.Max(sum, 1);
                             }
                             else if (sum > 159f)
                             {
-                                c0 = ((float)sum) / 157f;
+                                c0 = sum / 157f;
                             }
 
                             // Weak pixels are counted but not measured, and keep colour 0, so bin
@@ -1348,8 +1346,7 @@ namespace IxviDor.Molecules.Image
 
             public static Complex CalculateCarrier(PointF point, float hFreq, float vFreq, float phase)
             {
-                Complex result;
-                result = new Complex();
+                Complex result = new Complex();
 
                 // The phase is in radians and added after the frequency term. Frequency is in
                 // cycles per coordinate unit: per pixel for CreateFilterMask, and per unit of the
