@@ -48,8 +48,8 @@ namespace IxviDor.Compounds.Image
 			// when closed, or a dark blue start circle when open.
 			for (int i = 1; i < points.Count; i++) {
 				RectangleF r = new Rectangle ();
-				r.X = points[i].X - (float)POINT_SIZE / 2f;
-				r.Y = points[i].Y - (float)POINT_SIZE / 2f;
+				r.X = points[i].X - POINT_SIZE / 2f;
+				r.Y = points[i].Y - POINT_SIZE / 2f;
 				r.Width = POINT_SIZE;
 				r.Height = POINT_SIZE;
 				g.DrawEllipse (p, r);

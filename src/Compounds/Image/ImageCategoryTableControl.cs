@@ -227,7 +227,7 @@ namespace IxviDor.Compounds.Image
         /// </summary>
         private void AddImage_Click(object sender, EventArgs e)
         {
-            openFileDialog1.Filter = "Image Files(*.BMP;*.TIFF;*.JPG;*.GIF)|*.BMP;*.TIFF;*.JPG;*.GIF|All files (*.*)|*.*";
+            openFileDialog1.Filter = Const.IMAGE_FILE_FILTER;
             var res = openFileDialog1.ShowDialog();
             if (res == DialogResult.OK)
             {

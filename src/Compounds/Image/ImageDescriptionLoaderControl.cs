@@ -10,13 +10,13 @@ namespace IxviDor.Compounds.Image
     /// </summary>
     public class ImageDescriptionLoaderControl : System.Windows.Forms.UserControl
     {
-        #region private List<Molecules.Image.SparseImageDescription> m;
-        private List<Molecules.Image.SparseImageDescription> m;
+        #region private List<Molecules.Image.SparseImageDescription> descriptions;
+        private List<Molecules.Image.SparseImageDescription> descriptions;
 
         public List<Molecules.Image.SparseImageDescription> Descriptions
         {
-            get { return m; }
-            set { m = value; }
+            get { return descriptions; }
+            set { descriptions = value; }
         }
         #endregion
         #region public string Filename

@@ -17,7 +17,7 @@ namespace IxviDor.Compounds.Image
         public RectRoi(RectRoi rRoi) : base(rRoi) { }
 
         /// <summary>
-        /// Creates new instance of RectRor
+        /// Creates new instance of RectRoi
         /// </summary>
         /// <param name="rRoi">ROI molecule bound to this compound</param>
         /// <param name="selColor">Selected frame color</param>
@@ -49,9 +49,6 @@ namespace IxviDor.Compounds.Image
             PointF p2 = rRoi.Corner2;
 
             if (p1 == PointF.Empty || p2 == PointF.Empty) return;
-
-            PointF centerPoint = (p1.X < p2.X) ? p1 : p2;
-            centerPoint.Y = (p1.Y < p2.Y) ? p1.Y : p2.Y;
 
             Color curColor = (this.isSelected) ? this.SelectColor : this.UnselectColor;
 
@@ -87,24 +84,24 @@ namespace IxviDor.Compounds.Image
                 markPen.Width = 1.0f;
                 markPen.DashStyle = DashStyle.Solid;
                 // Corners marking
-                Rectangle r = new Rectangle((int)region.X - 3, (int)region.Y - 3, 7, 7);
+                Rectangle r = new Rectangle((int)region.X - SELECTION_BOX_HALFSIZE, (int)region.Y - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
-                r = new Rectangle((int)region.Right - 3, (int)region.Y - 3, 7, 7);
+                r = new Rectangle((int)region.Right - SELECTION_BOX_HALFSIZE, (int)region.Y - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
-                r = new Rectangle((int)region.Right - 3, (int)region.Bottom - 3, 7, 7);
+                r = new Rectangle((int)region.Right - SELECTION_BOX_HALFSIZE, (int)region.Bottom - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
-                r = new Rectangle((int)region.X - 3, (int)region.Bottom - 3, 7, 7);
+                r = new Rectangle((int)region.X - SELECTION_BOX_HALFSIZE, (int)region.Bottom - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
                 // Middle markers
                 int wMiddle = (int)region.Width / 2;
                 int hMiddle = (int)region.Height / 2;
-                r = new Rectangle((int)region.X - 3, (int)region.Y + hMiddle - 3, 7, 7);
+                r = new Rectangle((int)region.X - SELECTION_BOX_HALFSIZE, (int)region.Y + hMiddle - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
-                r = new Rectangle((int)region.Right - 3, (int)region.Y + hMiddle - 3, 7, 7);
+                r = new Rectangle((int)region.Right - SELECTION_BOX_HALFSIZE, (int)region.Y + hMiddle - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
-                r = new Rectangle((int)region.X + wMiddle - 3, (int)region.Y - 3, 7, 7);
+                r = new Rectangle((int)region.X + wMiddle - SELECTION_BOX_HALFSIZE, (int)region.Y - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
-                r = new Rectangle((int)region.X + wMiddle - 3, (int)region.Bottom - 3, 7, 7);
+                r = new Rectangle((int)region.X + wMiddle - SELECTION_BOX_HALFSIZE, (int)region.Bottom - SELECTION_BOX_HALFSIZE, SELECTION_BOX_SIZE, SELECTION_BOX_SIZE);
                 g.DrawRectangle(markPen, r);
             }
             markPen.Dispose();

@@ -201,8 +201,7 @@ namespace IxviDor.Molecules.Image
 			}
 			
 			int arraySize = 0;
-			foreach (IxviDor.Atomics.Line l in lines) {
-				IxviDor.Atomics.Line line = l;
+			foreach (IxviDor.Atomics.Line line in lines) {
 				// Each row adds its run counted inclusively, as the copy loop below takes it.
 				arraySize += (int)(line.End.X - line.Begin.X + 0.5) + 1;
 			}
@@ -213,8 +212,7 @@ namespace IxviDor.Molecules.Image
 			if (pixels[0] is byte) {
 				byte[] bpx = new byte[arraySize];
 				int j = 0;
-				foreach (IxviDor.Atomics.Line l in lines) {
-					IxviDor.Atomics.Line line = l;
+				foreach (IxviDor.Atomics.Line line in lines) {
 					// Row offset into the flat row-major buffer: rounded row times image width,
 					// e.g. row 3 in a 512-wide image starts at 1536.
 					int py = (int)(line.Begin.Y + 0.5) * size.Width;
@@ -227,8 +225,7 @@ namespace IxviDor.Molecules.Image
 			} else if (pixels[0] is ushort) {
 				ushort[] upx = new ushort[arraySize];
 				int j = 0;
-				foreach (IxviDor.Atomics.Line l in lines) {
-					IxviDor.Atomics.Line line = l;
+				foreach (IxviDor.Atomics.Line line in lines) {
 					int py = (int)(line.Begin.Y + 0.5) * size.Width;
 					int px = (int)(line.Begin.X + 0.5);
 					for (; px <= line.End.X && j < arraySize; px++, j++) {

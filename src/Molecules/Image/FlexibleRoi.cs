@@ -252,9 +252,8 @@ namespace IxviDor.Molecules.Image
             }
 
             int valsCount = 0;
-            foreach (var line in lines)
+            foreach (var ln in lines)
             {
-                var ln = line;
                 // Runs are counted inclusively, as the read loop below takes them: Begin.X 10 and
                 // End.X 14 give 5 values.
                 valsCount += (int)(ln.End.X - ln.Begin.X + 0.5) + 1;
@@ -266,9 +265,8 @@ namespace IxviDor.Molecules.Image
             {
                 var vals = new byte[valsCount];
                 c = 0;
-                foreach (var line in lines)
+                foreach (var ln in lines)
                 {
-                    var ln = line;
                     // Row offset into the flat pixel list. As in the ushort branch, a run stops at
                     // the end of the list, and only the values read go into the stats.
                     int i = (int)ln.Begin.Y * size.Width;
@@ -284,9 +282,8 @@ namespace IxviDor.Molecules.Image
             {
                 var vals = new ushort[valsCount];
                 c = 0;
-                foreach (var line in lines)
+                foreach (var ln in lines)
                 {
-                    var ln = line;
                     int i = (int)ln.Begin.Y * size.Width;
                     for (int j = (int)(ln.Begin.X + 0.5); j <= ln.End.X && i + j < pixels.Count && c < valsCount; j++, c++)
                     {

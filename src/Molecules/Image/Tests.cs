@@ -100,8 +100,8 @@ namespace IxviDor.Molecules.Image
             var testData = MatrixMath.Random(256, 256, rnd);
             var testM1x1 = MatrixMath.Random(1, 1, rnd);
             var testM10x10 = MatrixMath.Random(10, 10, rnd);
-            var testM1x10 = MatrixMath.Random(3, 10, rnd);
-            var testM10x1 = MatrixMath.Random(10, 3, rnd);
+            var testM3x10 = MatrixMath.Random(3, 10, rnd);
+            var testM10x3 = MatrixMath.Random(10, 3, rnd);
             var testM101x101 = MatrixMath.Random(101, 101, rnd);
             var testM5x5 = MatrixMath.Random(5, 5, rnd);
 
@@ -129,8 +129,8 @@ namespace IxviDor.Molecules.Image
             try
             {
                 expectException = false;
-                convRes = testData.Convolve(testM1x10);
-                convExRes = testData.ConvolveEx(testM1x10);
+                convRes = testData.Convolve(testM3x10);
+                convExRes = testData.ConvolveEx(testM3x10);
                 if (!MatrixMath.Equals(convRes, convExRes)) return false;
                 expectException = true;
             }
@@ -143,8 +143,8 @@ namespace IxviDor.Molecules.Image
             try
             {
                 expectException = false;
-                convRes = testData.Convolve(testM10x1);
-                convExRes = testData.ConvolveEx(testM10x1);
+                convRes = testData.Convolve(testM10x3);
+                convExRes = testData.ConvolveEx(testM10x3);
                 if (!MatrixMath.Equals(convRes, convExRes)) return false;
                 expectException = true;
             }
