@@ -135,8 +135,8 @@ namespace IxviDor.Atomics
         {
             if (size.Width <= maxSide && size.Height <= maxSide)
                 return size;
-            float resize = size.Width > size.Height ? ((float)size.Width / (float)maxSide) : ((float)size.Height / (float)maxSide);
-            return new Size((int)((float)size.Width / resize), (int)((float)size.Height / resize));
+            float resize = size.Width > size.Height ? ((float)size.Width / maxSide) : ((float)size.Height / maxSide);
+            return new Size((int)(size.Width / resize), (int)(size.Height / resize));
         }
         #endregion
 

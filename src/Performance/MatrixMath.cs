@@ -55,7 +55,7 @@ namespace IxviDor.Performance
         }
 
         /// <summary>
-        /// Applies the <see cref="IStatsProcessor"/> on ever neighborhood for every pixel
+        /// Applies the <see cref="IStatsProcessor"/> on every neighborhood for every pixel
         /// </summary>
         public static float[,] CalculateLocalStats(byte[,] data, int radius, IStatsProcessor procObj)
         {
@@ -85,13 +85,10 @@ namespace IxviDor.Performance
             int rows = m.GetLength(0);
             int cols = m.GetLength(1);
 
-            float omax = float.NegativeInfinity;
-            float omin = float.NegativeInfinity;
-
             // The whole array is scanned twice to find the range. For values 2 to 6, the value 4
             // maps to (4 - 2) / (6 - 2) = 0.5.
-            omax = (float)m.Cast<float>().Max();
-            omin = (float)m.Cast<float>().Min();
+            float omax = m.Cast<float>().Max();
+            float omin = m.Cast<float>().Min();
 
             for (int i = 0; i < rows; i++)
                 for (int j = 0; j < cols; j++)

@@ -1,5 +1,4 @@
 using IxviDor.Atomics;
-using IxviDor.Performance.MachineLearningElements;
 using System;
 using System.Collections.Generic;
 
