@@ -127,7 +127,7 @@ namespace IxviDor.Molecules.MachineLearning
 			if(TrainingData.Count == 0)
 				throw new Exception("[InitNetwork]: TrainingData.Count == 0");
 				
-			int dims4D = TrainingData[0].Length;
+			int vectorLength = TrainingData[0].Length;
 			float min = VectorMath.Min(TrainingData);
 			float max = VectorMath.Max(TrainingData);
 			float wstep = 1.0f / (Dimensions.Width - 1);
@@ -140,13 +140,13 @@ namespace IxviDor.Molecules.MachineLearning
 				nodes.Add(new List<Node2D>());
 				nodes[y].Add(new Node2D());
 				nodes[y][0].Coord = new PointF(0, yy);
-				nodes[y][0].W = new List<float>(VectorMath.CreateRandomVector(rand, dims4D, min, max));
+				nodes[y][0].W = new List<float>(VectorMath.CreateRandomVector(rand, vectorLength, min, max));
 				nodes[y][0].IsActive = true;
 				for (int x = 1; x < Dimensions.Width; x++)
 				{
 					nodes[y].Add(new Node2D());
 					nodes[y][x].Coord = new PointF(x * wstep, yy);
-					nodes[y][x].W = new List<float>(VectorMath.CreateRandomVector(rand, dims4D, min, max));
+					nodes[y][x].W = new List<float>(VectorMath.CreateRandomVector(rand, vectorLength, min, max));
 					nodes[y][x].IsActive = true;
 				}
 			}
@@ -268,10 +268,9 @@ namespace IxviDor.Molecules.MachineLearning
 					foreach(var node in vec)
 						if(node.IsActive)
 						{
-							foreach(object f in node.W)
+							foreach(float f in node.W)
 							{
-								float ff = (float)f;
-								sw.Write("\t{0}", ff);
+								sw.Write("\t{0}", f);
 							}
 							sw.Write("\t{0}\t{1}\n", node.Coord.X, node.Coord.Y);
 						}
@@ -297,21 +296,21 @@ namespace IxviDor.Molecules.MachineLearning
 				throw new Exception("[CalculateBatchCenters]: (nodes == null || nodes.Count == 0)");
 		
 			List<List<float[]>> avgs = new List<List<float[]>>();
-			int rows = nodes[0].Count;
-			int cols = nodes.Count;
-			for (int r = 0; r < cols; r++)
+			int cols = nodes[0].Count;
+			int rows = nodes.Count;
+			for (int r = 0; r < rows; r++)
 			{
 				avgs.Add(new List<float[]>());
-				for (int c = 0; c < rows; c++)
+				for (int c = 0; c < cols; c++)
 				{
-					avgs[r].Add(new float[rows]);
+					avgs[r].Add(new float[cols]);
 				}
 			}
 			
 			
 			int wdim = TrainingData[0].Length;
-			for (int r = 0; r < cols; r++)
-				for (int c = 0; c < rows; c++)
+			for (int r = 0; r < rows; r++)
+				for (int c = 0; c < cols; c++)
 				{
 					float[] avg = VectorMath.Zeros(wdim);
 					for (int i = 0; i < batches[r,c].Count; i++)

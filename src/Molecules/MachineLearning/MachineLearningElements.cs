@@ -158,23 +158,23 @@ public class MachineLearningElements
     }
 
     /// <summary>
-    /// Builds count lists, each leaving out one contiguous block of trainSetSize samples.
+    /// Builds count lists, each leaving out one contiguous block of testSetSize samples.
     /// </summary>
     public static List<List<IxviDor.Atomics.TrainingSample>> ResampleSequential(List<IxviDor.Atomics.TrainingSample> data, int count)
     {
         List<List<IxviDor.Atomics.TrainingSample>> ret = new List<List<IxviDor.Atomics.TrainingSample>>();
         int dataLen = data.Count;
         
-        // Integer division: with 10 samples and count 3, testSetSize is 6 and trainSetSize is 4,
+        // Integer division: with 10 samples and count 3, trainSetSize is 6 and testSetSize is 4,
         // so lists drop indices 0-3, 4-7 and 8-11. The last block runs past the end and drops only
         // 8-9, and nothing is left out twice.
-        int testSetSize = dataLen*(count-1)/count;
-        int trainSetSize = dataLen-testSetSize;
+        int trainSetSize = dataLen*(count-1)/count;
+        int testSetSize = dataLen-trainSetSize;
         for (int i = 0; i < count; i++)
         {
             List<IxviDor.Atomics.TrainingSample> l = new List<IxviDor.Atomics.TrainingSample>();
-            int resampledstart = i * trainSetSize;
-            int resampledend = (i+1) * trainSetSize;
+            int resampledstart = i * testSetSize;
+            int resampledend = (i+1) * testSetSize;
             for (int j = 0; j < dataLen; j++)
             {
                 if (j < resampledstart || j >= resampledend)
@@ -282,7 +282,7 @@ public class MachineLearningElements
 
         // The current culture is saved and replaced with the invariant one so numbers with '.'
         // decimals parse the same on any locale.
-        CultureInfo enUS = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
+        CultureInfo savedCulture = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
         System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 
         try
@@ -362,7 +362,7 @@ public class MachineLearningElements
         finally
         {
             // The saved culture comes back whether loading succeeds or throws.
-            System.Threading.Thread.CurrentThread.CurrentCulture = enUS;
+            System.Threading.Thread.CurrentThread.CurrentCulture = savedCulture;
         }
     }
 

@@ -46,7 +46,7 @@ namespace IxviDor.Molecules.MachineLearning
             float res = 0;
             for (int i = 0; i < v.Length; i++)
             {
-                float t = (float)v[i];
+                float t = v[i];
                 res += t * t;
             }
             return res;

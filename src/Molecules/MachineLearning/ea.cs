@@ -59,8 +59,7 @@ namespace IxviDor.Molecules.MachineLearning
 			ret.genes = new List<float>();
 			foreach(float f in genes)
 			{
-				float ff = (float)f;
-				ret.genes.Add(ff);
+				ret.genes.Add(f);
 			}
 			return ret;
 		}
@@ -71,8 +70,7 @@ namespace IxviDor.Molecules.MachineLearning
 			genes.Clear();
 			foreach(float f in ind.genes)
 			{
-				float ff = (float)f;
-				genes.Add(ff);
+				genes.Add(f);
 			}
 			return this;
 		}
@@ -95,15 +93,15 @@ namespace IxviDor.Molecules.MachineLearning
         
         public static void Evaluate(List<Individual> popul, ObjectiveFunction objFunc, out Individual bestInd)
         {
-            float maxFitness = float.MaxValue;
+            float bestFitness = float.MaxValue;
             bestInd = popul[0];
             for (int i = 0; i < popul.Count; i++)
             {
                 Individual member = popul[i];
                 member.Fitness = objFunc(member.Genes.ToArray());
-                if (member.Fitness < maxFitness)
+                if (member.Fitness < bestFitness)
                 {
-                    maxFitness = member.Fitness;
+                    bestFitness = member.Fitness;
                     bestInd = member;
                 }
             }
@@ -164,8 +162,8 @@ namespace IxviDor.Molecules.MachineLearning
                             float tmax = Math.Max(mommy.Genes[i], daddy.Genes[i]);
                             float trange = tmax - tmin;
 
-                            tmin = (float)(tmin - trange * alpha);
-                            tmax = (float)(tmax + trange * alpha);
+                            tmin = tmin - trange * alpha;
+                            tmax = tmax + trange * alpha;
                             trange = tmax - tmin;
 
                             child1.Genes[i] = (float)(rand.NextDouble() * trange + tmin);
